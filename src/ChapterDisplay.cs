@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using AudioSystem;
-using DefaultNamespace;
 using DG.Tweening;
-using DG.Tweening.Plugins.Core.PathCore;
 using MyGames.Menus;
 using Menus.MainMenu.Clues;
 using Sirenix.OdinInspector;

@@ -4,7 +4,6 @@ using System.Linq;
 using SdkIntegration.CloudSave;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
-using VoxelBusters.NativePlugins.CloudServices;
 
 /// <summary>
 /// Mirrors the local collectable key list to cloud storage and reads the cloud copy back once cloud
@@ -35,6 +34,7 @@ public class CollectableProgressSyncService
         }
 
         collectableProgress.OnProgressReported += CollectableProgress_OnProgressReported;
+        cloudSave.KeyValueStoreDidChangeExternallyEvent += CloudSave_KeyValueStoreDidChangeExternallyEvent;
 
         // The fallback is DateTime.MinValue written as text, so a first run parses back to the
         // earliest possible time.

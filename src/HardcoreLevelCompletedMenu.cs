@@ -1,5 +1,4 @@
 using Renbevan.LocalizationTool;
-using Project.Internal;
 using System;
 using System.Linq;
 using UnityEngine;

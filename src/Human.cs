@@ -42,7 +42,7 @@ public class Human : Entity
         OnDie?.Invoke();
     }
 
-    public UniRx.IObservable<Unit> OnDieAsObservable()
+    public IObservable<Unit> OnDieAsObservable()
     {
         // Each subscription adds its own handler to OnDie and removes it on dispose.
         return Observable.FromEvent(

@@ -17,7 +17,7 @@ public class SerialValidation : MonoBehaviour
     
     public event Action OnValidationSucess;
     
-    public UniRx.IObservable<UniRx.Unit> OnValidationSucessAsObservable => UniRx.Observable.FromEvent(e => OnValidationSucess += e, e => OnValidationSucess -= e)
+    public IObservable<UniRx.Unit> OnValidationSucessAsObservable => UniRx.Observable.FromEvent(e => OnValidationSucess += e, e => OnValidationSucess -= e)
         .Take(1);
     
     void Start()

@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using Menus;
 using MyGames.Menus;
 using Sirenix.OdinInspector;
-using Stores;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

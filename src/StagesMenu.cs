@@ -2,17 +2,13 @@
 
 using AudioSystem;
 using DG.Tweening;
-using Facebook.Unity;
 using Menus;
 using Renbevan.LocalizationTool;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using AudioSystem.Game;
 using JetBrains.Annotations;
 using MyGames.Menus;
-using MyGames.Menus.MainMenu.Clues;
-using MyGames.Menus.QuestsMenu;
 using Setups.Stages;
 using Sirenix.OdinInspector;
 using TMPro;
@@ -22,7 +18,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
-using DG.Tweening.Plugins.Core.PathCore;
 using Sirenix.Utilities;
 using static DG.Tweening.TweenSettingsExtensions;
 using static DG.Tweening.ShortcutExtensions;

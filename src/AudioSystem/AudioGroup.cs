@@ -3,7 +3,6 @@ using System.Linq;
 using JetBrains.Annotations;
 using Sirenix.OdinInspector;
 using UniRx;
-using UniRx.Diagnostics;
 using UniRx.Triggers;
 using UnityEngine;
 using Util;

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Stores;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Extensions;
@@ -46,7 +45,7 @@ namespace AudioSystem
             audioRoad = audioSystem.GetAudio("trilha/road");
             audioHospital = audioSystem.GetAudio("trilha/hospital");
 
-            audioTutorial = audioSystem.GetAudio("tilha/tutorial");
+            audioTutorial = audioSystem.GetAudio("trilha/tutorial");
             
             audioHardcoreMode = audioSystem.GetAudio("trilha/hardcore");
         

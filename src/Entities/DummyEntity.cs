@@ -38,7 +38,7 @@ namespace Entities
         /// <summary>
         /// Completes at once, so a turn waiting on it is not delayed.
         /// </summary>
-        public UniRx.IObservable<Unit> ProcessTurn()
+        public IObservable<Unit> ProcessTurn()
         {
             return Observable.Empty<Unit>();
         }
@@ -54,7 +54,7 @@ namespace Entities
 
         public event Action OnChangeTile;
 
-        public UniRx.IObservable<Unit> OnChangeTileAsObservable()
+        public IObservable<Unit> OnChangeTileAsObservable()
         {
             return Observable.FromEvent(
                     e => OnChangeTile += e,

@@ -1,7 +1,6 @@
 using System.Linq;
 using ModestTree;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using UnityEngine;
 
 namespace AudioSystem.Environment

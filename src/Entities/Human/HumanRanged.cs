@@ -1,7 +1,7 @@
 using DG.Tweening;
 using Entities.Human.SkipTurn;
 using Extensions;
-using Helper;
+using System;
 using Interactables;
 using Sirenix.OdinInspector;
 using System.Collections;
@@ -10,6 +10,7 @@ using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
+using Random = UnityEngine.Random;
 
 namespace Entities.Human {
     using Animation;

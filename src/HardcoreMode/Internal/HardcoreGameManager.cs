@@ -3,7 +3,6 @@ using Extensions;
 using Interactables;
 using Menus.InGame;
 using Renbevan.LocalizationTool;
-using Project.Internal;
 using Services;
 using Sirenix.OdinInspector;
 using Sirenix.Utilities;

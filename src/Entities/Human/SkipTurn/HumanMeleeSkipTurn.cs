@@ -338,7 +338,7 @@ namespace Entities.Human.SkipTurn {
                     RaycastHit hit;
                     // 256 is a layer mask with only layer 8 set.
                     if (Physics.Raycast(origin + (forward * i), right, out hit, Mathf.Infinity, 256)) {
-                        var player = hit.transform.GetComponent<Entities.Player>();
+                        var player = hit.transform.GetComponent<Player>();
                         if (player) {
                             return true;
                         }

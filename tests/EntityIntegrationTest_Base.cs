@@ -8,7 +8,6 @@ using NUnit.Framework;
 using SdkIntegration.Analytics;
 using UniRx;
 using UnityEngine;
-using UnityEngine.TestTools.NUnitExtensions;
 using Zenject;
 using Object = UnityEngine.Object;
 
@@ -106,13 +105,13 @@ public class EntityIntegrationTest_Base : ZenjectIntegrationTestFixture
             .StartAsCoroutine();
     }
 
-    public UniRx.IObservable<Unit> Player_RunAsObservable()
+    public IObservable<Unit> Player_RunAsObservable()
     {
         var methodInfo =
             typeof(Player).GetMethod("RunWaypointActionsObservable", BindingFlags.NonPublic | BindingFlags.Instance);
-        // The cast assumes the private method returns UniRx.IObservable<Unit>; a change of return
+        // The cast assumes the private method returns IObservable<Unit>; a change of return
         // type surfaces as an InvalidCastException here.
-        return (UniRx.IObservable<Unit>) methodInfo!.Invoke(player, null);
+        return (IObservable<Unit>) methodInfo!.Invoke(player, null);
     }
 
     /// <summary>

@@ -20,6 +20,7 @@ public class HumanRangedIntegrationTest : ZenjectIntegrationTestFixture
     [OneTimeSetUp]
     public void Up()
     {
+        prefab = IntegrationTestUtil.GetHumanRangedPrefab();
     }
 
     [SetUp]
@@ -41,7 +42,6 @@ public class HumanRangedIntegrationTest : ZenjectIntegrationTestFixture
 
     private HumanRanged CreateHuman()
     {
-        // prefab is never assigned in this fixture, so Instantiate receives null here.
         return Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
     }
 

@@ -1,0 +1,11 @@
+using System;
+
+public class DailyRewardSystem
+{
+    public event Action OnGiveReward;
+
+    public bool HaveReward()
+    {
+        throw new NotImplementedException();
+    }
+}

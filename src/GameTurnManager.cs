@@ -1,0 +1,125 @@
+using System;
+using Extensions;
+using UniRx;
+using Zenject;
+
+/// <summary>
+/// Runs the enemies' turn after each of the player's: when the player ends a turn, every living
+/// enemy processes its turn, one after another, then TurnChangedSignal fires. Also saves and
+/// rewinds every rewindable's turn for undo.
+/// </summary>
+public class GameTurnManager
+{
+    readonly Player player;
+    readonly ITurnRewindable[] turnRewindables;
+    readonly IEnemy[] enemies;
+
+    [Inject] PlayerEndTurnSignal playerEndTurnSignal;
+    [Inject] TurnChangedSignal turnChangedSignal;
+
+    IDisposable enemyTurn;
+    int actingEnemyIndex = -1;
+
+    public GameTurnManager(Player player, ITurnRewindable[] turnRewindables, IEnemy[] enemies)
+    {
+        this.player = player;
+        this.turnRewindables = turnRewindables;
+        this.enemies = enemies;
+    }
+
+    public bool enemiesActing => actingEnemyIndex >= 0;
+
+    public void Initialize()
+    {
+        playerEndTurnSignal.AsObservable.Subscribe(_ => BeginEnemiesTurn());
+    }
+
+    void BeginEnemiesTurn()
+    {
+        if (!enemiesActing)
+            ProcessEnemyFrom(0);
+    }
+
+    void ProcessEnemyFrom(int index)
+    {
+        while (index < enemies.Length && enemies[index].isDead)
+            index++;
+
+        if (index >= enemies.Length || player.isDead)
+        {
+            EndEnemiesTurn();
+            return;
+        }
+
+        actingEnemyIndex = index;
+        var completed = false;
+        var subscription = enemies[index].ProcessTurn().Subscribe(_ => { }, () =>
+        {
+            completed = true;
+            ProcessEnemyFrom(index + 1);
+        });
+
+        // A turn that completes at once has already moved on to the next enemy.
+        if (!completed)
+            enemyTurn = subscription;
+    }
+
+    void EndEnemiesTurn()
+    {
+        actingEnemyIndex = -1;
+        enemyTurn = null;
+        turnChangedSignal.Fire();
+    }
+
+    void CancelEnemiesTurn()
+    {
+        enemyTurn?.Dispose();
+        enemyTurn = null;
+    }
+
+    public void SaveTurn()
+    {
+        foreach (var rewindable in turnRewindables)
+            rewindable.SaveTurnData();
+    }
+
+    /// <summary>
+    /// Puts every rewindable back to its last saved turn; an enemies' turn still running is
+    /// stopped, and the turn goes back to the player.
+    /// </summary>
+    public void UndoLastTurn()
+    {
+        var wasActing = enemiesActing;
+        CancelEnemiesTurn();
+
+        foreach (var rewindable in turnRewindables)
+            rewindable.UndoLastTurn();
+
+        if (wasActing)
+            EndEnemiesTurn();
+    }
+
+    public bool CanSkipTurn() => enemiesActing;
+
+    /// <summary>
+    /// Ends the enemies' turn at once: the acting enemy and those still to act jump to where
+    /// their turn takes them. False when one of the skipped turns killed the player.
+    /// </summary>
+    public bool SkipEnemiesTurn()
+    {
+        if (!enemiesActing)
+            return true;
+
+        CancelEnemiesTurn();
+
+        var playerSurvived = true;
+        for (var i = actingEnemyIndex; i < enemies.Length; i++)
+        {
+            if (!enemies[i].isDead)
+                playerSurvived &= enemies[i].SkipTurnAnimation();
+        }
+
+        EndEnemiesTurn();
+        return playerSurvived;
+    }
+}

@@ -1,0 +1,5 @@
+public class LifeProduction
+{
+    public bool isProducing { get; }
+    public bool isProductionFinalized { get; }
+}

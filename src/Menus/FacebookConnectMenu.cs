@@ -1,0 +1,3 @@
+public class FacebookConnectMenu : SimpleMenu<FacebookConnectMenu>
+{
+}

@@ -1,0 +1,6 @@
+namespace Menus.InGame
+{
+    public class GameoverMenu : SimpleMenu<GameoverMenu>
+    {
+    }
+}

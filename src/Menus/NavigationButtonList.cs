@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public abstract class NavigationButtonList<T>
+{
+    public abstract NavigationButtonEntry[] entries { get; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PaginationShit : MonoBehaviour
+{
+    public bool isOn { get; set; }
+}

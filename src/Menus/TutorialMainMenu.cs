@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TutorialMainMenu : MonoBehaviour
+{
+    public bool skipMenuTutorial { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace MyGames.References
+{
+    public static class OverAllReferences
+    {
+    }
+}

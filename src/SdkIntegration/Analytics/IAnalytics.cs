@@ -1,0 +1,7 @@
+namespace SdkIntegration.Analytics
+{
+    public interface IAnalytics
+    {
+        void SetUserProperty(string name, string property);
+    }
+}

@@ -1,0 +1,141 @@
+// Stand-in for Unity's rendering types (Renderer, MeshRenderer, SkinnedMeshRenderer, Material, Sprite, ParticleSystem, CanvasGroup, Canvas, Video.VideoPlayer) (see README): they keep their values; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Material : Object
+    {
+        private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+
+        /// <summary>Stand-in only: a blank material.</summary>
+        public Material(string name)
+        {
+            this.name = name;
+        }
+
+        public Material(Material source)
+        {
+            name = source.name;
+            color = source.color;
+            floats = new Dictionary<string, float>(source.floats);
+        }
+
+        public Color color { get; set; } = Color.white;
+
+        public void SetFloat(string name, float value) => floats[name] = value;
+
+        public float GetFloat(string name) => floats.TryGetValue(name, out var value) ? value : 0f;
+    }
+
+    /// <summary>Like Unity, reading material(s) first swaps the shared materials for this renderer's own copies.</summary>
+    public class Renderer : Component
+    {
+        [SerializeField] private Material[] m_Materials = new Material[0];
+        [SerializeField] private bool m_Enabled = true;
+        [NonSerialized] private bool instanced;
+
+        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+
+        public Material sharedMaterial
+        {
+            get => sharedMaterials.FirstOrDefault();
+            set => sharedMaterials = new[] { value };
+        }
+
+        public Material[] sharedMaterials
+        {
+            get => m_Materials ?? new Material[0];
+            set
+            {
+                m_Materials = value;
+                instanced = false;
+            }
+        }
+
+        public Material material
+        {
+            get
+            {
+                if (sharedMaterials.Length == 0)
+                {
+                    sharedMaterial = new Material(name);
+                }
+                return materials[0];
+            }
+            set
+            {
+                sharedMaterial = value;
+                instanced = true;
+            }
+        }
+
+        public Material[] materials
+        {
+            get
+            {
+                if (!instanced)
+                {
+                    m_Materials = sharedMaterials.Select(m => m == null ? null : new Material(m)).ToArray();
+                    instanced = true;
+                }
+                return m_Materials.ToArray();
+            }
+            set
+            {
+                sharedMaterials = value;
+                instanced = true;
+            }
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+    }
+
+    public class Sprite : Object
+    {
+        private Sprite()
+        {
+        }
+
+        /// <summary>Stand-in only: a blank placeholder sprite.</summary>
+        public static Sprite Create(string name = "Sprite") => new Sprite { name = name };
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+
+        public void Play() => isPlaying = true;
+
+        public void Stop() => isPlaying = false;
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        [SerializeField] private float m_Alpha = 1f;
+        [SerializeField] private bool m_Interactable = true;
+        [SerializeField] private bool m_BlocksRaycasts = true;
+
+        public float alpha { get => m_Alpha; set => m_Alpha = Math.Clamp(value, 0f, 1f); }
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
+    }
+
+    public class Canvas : Behaviour
+    {
+    }
+}
+
+namespace UnityEngine.Video
+{
+    public class VideoPlayer : Behaviour
+    {
+    }
+}

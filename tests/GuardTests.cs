@@ -1,0 +1,97 @@
+using System.Collections;
+using System.Linq;
+using Entities.Human;
+using NUnit.Framework;
+using UniRx;
+using UnityEngine;
+using UnityEngine.TestTools;
+using Is = NUnit.Framework.Is;
+
+/// <summary>
+/// What the guards' integration tests leave out: the helmet, the stun, skipped turns and undo.
+/// Each guard stands at the start of its own row of six tiles along positive Z.
+/// </summary>
+public class GuardTests : EntityIntegrationTest_Base
+{
+    private T Spawn<T>(Vector3 position, params Loop[] loops) where T : Human_V2
+    {
+        for (var z = 0; z < 6; z++)
+        {
+            CreateTile(new Vector3(position.x, 0, z));
+        }
+        var guard = Container.InstantiatePrefab(IntegrationTestUtil.FindAssets<T>().Single(), position, Quaternion.identity, null).GetComponent<T>();
+        guard.brainLoop = new HumanBrain(loops);
+        return guard;
+    }
+
+    [UnityTest]
+    public IEnumerator RangedGuard_FirstShotDropsHelmet_SecondKills()
+    {
+        var guard = Spawn<HumanRanged>(Vector3.zero);
+        yield return null;
+
+        guard.GetShot();
+        Assert.IsFalse(guard.isDead, "after the first shot");
+
+        guard.GetShot();
+        Assert.IsTrue(guard.isDead, "after the second shot");
+    }
+
+    [UnityTest]
+    public IEnumerator StunnedGuard_SpendsThreeTurnsDoingNothing()
+    {
+        var guard = Spawn<HumanMelee>(Vector3.zero, Loop.Walk());
+        yield return null;
+
+        guard.Stun();
+        for (var i = 0; i < 3; i++)
+        {
+            Assert.IsTrue(guard.isStunned, $"stunned before turn {i + 1}");
+            yield return guard.ProcessTurn().ToYieldInstruction();
+            Assert.AreSame(Tile.GetTileAtPoint(Vector3.zero), guard.GetTile(), $"tile after turn {i + 1}");
+        }
+
+        Assert.IsFalse(guard.isStunned);
+        yield return guard.ProcessTurn().ToYieldInstruction();
+        Assert.AreSame(Tile.GetTileAtPoint(Vector3.forward), guard.GetTile(), "walks on the fourth turn");
+    }
+
+    [UnityTest]
+    public IEnumerator MeleeGuard_SkipTurnAnimation_EndsWhereProcessTurnEnds()
+    {
+        var loops = new[] {Loop.Walk(), Loop.Rotate(Loop.RotateDirection._180), Loop.Walk()};
+        var played = Spawn<HumanMelee>(Vector3.zero, loops);
+        var skipped = Spawn<HumanMelee>(Vector3.right * 3, loops);
+        yield return null;
+
+        for (var i = 0; i < loops.Length; i++)
+        {
+            yield return played.ProcessTurn().ToYieldInstruction();
+            // The skip comes while the turn has begun, as GameTurnManager skips it.
+            skipped.ProcessTurn().Subscribe().Dispose();
+            Assert.IsTrue(skipped.SkipTurnAnimation());
+
+            Assert.AreSame(Tile.GetTileAtPoint(played.position + Vector3.right * 3), skipped.GetTile(), $"tile after turn {i + 1}");
+            Assert.That(skipped.transform.forward, Is.EqualTo(played.transform.forward).Using(Comparer.vector3), $"facing after turn {i + 1}");
+        }
+    }
+
+    [UnityTest]
+    public IEnumerator MeleeGuard_UndoLastTurn_RestoresAlertAndPosition()
+    {
+        var guard = Spawn<HumanMelee>(Vector3.zero, Loop.Walk());
+        yield return null;
+        guard.SaveTurnData();
+
+        yield return guard.ProcessTurn().ToYieldInstruction();
+        player.position = Vector3.forward * 5;
+        Container.Resolve<EntityMoveSignal>().Fire(player);
+        Assert.IsTrue(guard.inAlert, "alerted by the player ahead");
+        Assert.AreSame(Tile.GetTileAtPoint(Vector3.forward), guard.GetTile());
+
+        guard.UndoLastTurn();
+
+        Assert.IsFalse(guard.inAlert, "alert after undo");
+        Assert.AreSame(Tile.GetTileAtPoint(Vector3.zero), guard.GetTile(), "tile after undo");
+    }
+}
