@@ -37,7 +37,7 @@ public class InventoryMigration
     {
         var jobject = JObject.Parse(jsonInventory);
         // Throws when the JSON has no "version" property.
-        var version = jobject.Property(VERSION_KEY).Value<int>();
+        var version = jobject.Property(VERSION_KEY).Value.Value<int>();
 
         var jsonInventoryToMigrate = jsonInventory;
         foreach(var migration in LoadMigratorsToVersion(version))

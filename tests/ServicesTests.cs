@@ -81,6 +81,20 @@ public class ServicesTests
         return key;
     }
 
+    /// <summary>
+    /// Steps frames until the condition holds, on the wall clock: it waits on HTTP.
+    /// </summary>
+    static bool StepUntil(Func<bool> condition)
+    {
+        var clock = Stopwatch.StartNew();
+        while (condition() == false && clock.Elapsed.TotalSeconds < 20)
+        {
+            Host.Step();
+            Thread.Sleep(5);
+        }
+        return condition();
+    }
+
     static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -243,6 +257,7 @@ public class ServicesTests
             {
                 var context = server.GetContext();
                 lock (requests) requests.Add(context.Request.Url.AbsolutePath);
+                context.Response.ContentLength64 = 3;
                 context.Response.OutputStream.Write(new byte[] { 1, 2, 3 });
                 context.Response.Close();
             }
@@ -256,7 +271,7 @@ public class ServicesTests
 
         var service = new DynamicPromotionService(new DynamicPromotionServerSetup());
 
-        Assert.IsTrue(SpinWait.SpinUntil(() => service.hasInitialized, 10000));
+        Assert.IsTrue(StepUntil(() => service.hasInitialized));
         Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", null);
         File.Delete(file);
         Assert.AreEqual(remoteConfig == "promotion", service.hasPromotion);
@@ -357,12 +372,7 @@ public class ServicesTests
 
         validation.inputField.text = " ABCD-1234 ";
         validation.tryValidateButton.Press();
-        var clock = Stopwatch.StartNew();
-        while (validation.errorText.text == string.Empty && clock.Elapsed.TotalSeconds < 20)
-        {
-            Host.Step();
-            Thread.Sleep(5);
-        }
+        StepUntil(() => validation.errorText.text != string.Empty);
 
         Assert.AreEqual("invalid serial code", validation.errorText.text);
         Assert.IsTrue(validation.tryValidateButton.interactable);

@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// A menu opened and closed with no arguments.
 /// </summary>
@@ -7,11 +5,11 @@ public abstract class SimpleMenu<T> : Menu<T> where T : SimpleMenu<T>
 {
     public static void Show()
     {
-        throw new NotImplementedException();
+        Open();
     }
 
     public static void Hide()
     {
-        throw new NotImplementedException();
+        Close();
     }
 }

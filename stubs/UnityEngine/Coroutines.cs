@@ -91,25 +91,25 @@ namespace UnityEngine
         }
 
         public string url { get; }
-        /// <summary>Done from the next frame on: the request is awaited then, so the outcome does not hang on wall-clock speed.</summary>
-        public bool isDone
+        public bool isDone => request.IsCompleted;
+        public float progress => isDone ? 1f : 0f;
+        public string error => isDone ? request.Result.Item2 : null;
+        public byte[] bytes => isDone ? request.Result.Item1 : new byte[0];
+        public string text => System.Text.Encoding.UTF8.GetString(bytes);
+
+        /// <summary>A coroutine waiting on it resumes on the next frame: the request is awaited then, so the outcome does not hang on wall-clock speed.</summary>
+        public override bool keepWaiting
         {
             get
             {
                 if (Time.frameCount <= frame)
                 {
-                    return false;
+                    return true;
                 }
                 request.Wait();
-                return true;
+                return false;
             }
         }
-
-        public float progress => isDone ? 1f : 0f;
-        public string error => isDone ? request.Result.Item2 : null;
-        public byte[] bytes => isDone ? request.Result.Item1 : new byte[0];
-        public string text => System.Text.Encoding.UTF8.GetString(bytes);
-        public override bool keepWaiting => !isDone;
 
         public void Dispose()
         {

@@ -61,7 +61,7 @@ namespace UnityEngine
                 JsonObjectContract c = base.CreateObjectContract(objectType);
                 if (c.DefaultCreator == null && !objectType.IsAbstract)
                 {
-                    c.DefaultCreator = () => Activator.CreateInstance(objectType, true);
+                    c.DefaultCreator = () => Create(objectType);
                 }
                 return c;
             }
@@ -96,6 +96,10 @@ namespace UnityEngine
                 return existingValue;
             }
         }
+
+        static object Create(Type type) => type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+            ? Activator.CreateInstance(type, true)
+            : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 
         public static string ToJson(object obj) => ToJson(obj, false);
 
@@ -133,7 +137,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + "'.");
             }
-            object result = Activator.CreateInstance(type, true);
+            object result = Create(type);
             JsonConvert.PopulateObject(json, result, settings);
             return result;
         }

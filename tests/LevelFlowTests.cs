@@ -1,0 +1,159 @@
+using System;
+using System.Collections;
+using System.Linq;
+using Entities.Human;
+using Extensions;
+using HardcoreMode.Internal;
+using Interactables;
+using NUnit.Framework;
+using Project.HardcoreMode;
+using Tutorial;
+using UniRx;
+using UnityEngine;
+using UnityEngine.TestTools;
+using Zenject;
+
+/// <summary>
+/// The enemies' turn after the player's: a zombie walking one tile on a row of three.
+/// </summary>
+public class GameTurnManagerTests : EntityIntegrationTest_Base
+{
+    Tile[] tiles;
+    Zombie zombie;
+    GameTurnManager turnManager;
+    bool turnChanged;
+
+    IEnumerator BeginEnemiesTurn()
+    {
+        tiles = Enumerable.Range(0, 3).Select(i => CreateTile(Vector3.forward * i)).ToArray();
+        zombie = Container.InstantiatePrefab(IntegrationTestUtil.GetZombie(), Vector3.zero, Quaternion.identity, null).GetComponent<Zombie>();
+        zombie.brainLoop = ZombieLoop.Create(ZombieAction.Walk(1));
+        yield return null;
+
+        turnManager = new GameTurnManager(player, new ITurnRewindable[] { zombie }, new IEnemy[] { zombie });
+        Container.Inject(turnManager);
+        turnManager.Initialize();
+        Container.Resolve<TurnChangedSignal>().AsObservable.Subscribe(_ => turnChanged = true);
+
+        turnManager.SaveTurn();
+        Container.Resolve<PlayerEndTurnSignal>().Fire();
+    }
+
+    [UnityTest]
+    public IEnumerator PlayerEndsTurn_EnemiesAct_ThenTurnChanges()
+    {
+        yield return BeginEnemiesTurn();
+
+        Assert.IsTrue(turnManager.CanSkipTurn());
+        Assert.IsFalse(turnChanged);
+        while (!turnChanged) yield return null;
+
+        Assert.AreSame(tiles[1], zombie.GetTile());
+        Assert.IsFalse(turnManager.CanSkipTurn());
+    }
+
+    [UnityTest]
+    public IEnumerator UndoLastTurn_PutsTheEnemyBack()
+    {
+        yield return BeginEnemiesTurn();
+        while (!turnChanged) yield return null;
+
+        turnManager.UndoLastTurn();
+
+        Assert.AreSame(tiles[0], zombie.GetTile());
+    }
+
+    [UnityTest]
+    public IEnumerator SkipEnemiesTurn_EndsTheTurnAtOnce()
+    {
+        yield return BeginEnemiesTurn();
+
+        Assert.IsTrue(turnManager.SkipEnemiesTurn());
+
+        Assert.IsTrue(turnChanged);
+        Assert.AreSame(tiles[1], zombie.GetTile());
+    }
+}
+
+/// <summary>
+/// The hardcore level's counters, as HardcoreContext installs them in a scene.
+/// </summary>
+public class HardcoreCountersTests
+{
+    SceneContext context;
+
+    [SetUp]
+    public void CreateContext()
+    {
+        var go = new GameObject("SceneContext");
+        go.SetActive(false);
+        context = go.AddComponent<SceneContext>();
+        context.ScriptableObjectInstallers.Add(ScriptableObject.CreateInstance<HardcoreContext>());
+        go.SetActive(true);
+    }
+
+    [UnityTest]
+    public IEnumerator StopWatch_CountsDownOnTheClockWhileRunning()
+    {
+        var stopWatch = context.Container.Resolve<StopWatch>();
+        stopWatch.initialTime = TimeSpan.FromSeconds(10);
+
+        stopWatch.Begin();
+        yield return new WaitForSeconds(3);
+        Assert.AreEqual(7, stopWatch.time.TotalSeconds, 0.1);
+
+        stopWatch.Stop();
+        yield return new WaitForSeconds(2);
+        Assert.AreEqual(7, stopWatch.time.TotalSeconds, 0.1);
+
+        stopWatch.Continue();
+        yield return new WaitForSeconds(10);
+        Assert.AreEqual(TimeSpan.Zero, stopWatch.time);
+    }
+
+    [UnityTest]
+    public IEnumerator MovementCounter_CountsThePlayersTurns()
+    {
+        var counter = context.Container.Resolve<MovementCounter>();
+        var reported = -1;
+        counter.OnCountChangedAsObservable.Subscribe(count => reported = count);
+        yield return null;
+
+        context.Container.Resolve<PlayerEndTurnSignal>().Fire();
+        context.Container.Resolve<PlayerEndTurnSignal>().Fire();
+
+        Assert.AreEqual(2, counter.count);
+        Assert.AreEqual(2, reported);
+    }
+}
+
+public class TutorialContextTests
+{
+    [UnityTest]
+    public IEnumerator TutorialContext_BindingsResolve()
+    {
+        var camera = new GameObject("Camera", typeof(Camera), typeof(CameraController)) { tag = "MainCamera" };
+        UnityEngine.Object.Instantiate(IntegrationTestUtil.FindAssets<Player>().Single());
+        UnityEngine.Object.Instantiate(IntegrationTestUtil.FindAssets<InGameUI>().Single());
+        UnityEngine.Object.Instantiate(IntegrationTestUtil.FindAssets<EndStageTrigger>().Single(), Vector3.forward * 5, Quaternion.identity);
+        new GameObject("Level", typeof(GameManager), typeof(MenuManager), typeof(TutorialController), typeof(TutorialGameManager));
+
+        var go = new GameObject("SceneContext");
+        go.SetActive(false);
+        var installer = go.AddComponent<TutorialContext>();
+        typeof(TutorialContext).GetField("iconsPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(installer, IntegrationTestUtil.FindAssets<EnemyIcons>().Single());
+        var context = go.AddComponent<SceneContext>();
+        context.Installers.Add(installer);
+        go.SetActive(true);
+        yield return null;
+
+        var container = context.Container;
+        Assert.IsInstanceOf<TutorialGameManager>(container.Resolve<IGameManager>());
+        Assert.IsInstanceOf<TutorialInventory>(container.Resolve<IInventory>());
+        Assert.AreSame(camera.GetComponent<Camera>(), container.Resolve<Camera>());
+        Assert.IsNotNull(container.Resolve<TutorialController>());
+        Assert.IsNotNull(container.Resolve<EndStageTrigger>());
+        Assert.AreNotSame(container.Resolve<EnemyIcons>(), container.Resolve<EnemyIcons>());
+    }
+}
