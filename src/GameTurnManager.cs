@@ -115,8 +115,13 @@ public class GameTurnManager
         var playerSurvived = true;
         for (var i = actingEnemyIndex; i < enemies.Length; i++)
         {
-            if (!enemies[i].isDead)
-                playerSurvived &= enemies[i].SkipTurnAnimation();
+            if (enemies[i].isDead)
+                continue;
+
+            // An enemy still to act picks its step when its turn begins, so the turn is begun first.
+            if (i > actingEnemyIndex)
+                enemies[i].ProcessTurn().Subscribe().Dispose();
+            playerSurvived &= enemies[i].SkipTurnAnimation();
         }
 
         EndEnemiesTurn();

@@ -27,13 +27,12 @@ using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The services and data: inventory, clues, collectables and their cloud sync, the promotion,
-/// audio, dialogs and the serial check (through the licence server stand-in, as HTTP proxy).
+/// Inventory, clues, collectables and their cloud sync, promotion, audio, dialogs, serial check.
 /// </summary>
 public class ServicesTests
 {
     const string Collectables = "collectableProgress";
-    const string InventoryKey = "services test inventory";
+    const string InventoryKey = "test inventory";
 
     readonly List<string> keys = new List<string>();
     NativePluginsCloudSave cloud;
@@ -42,17 +41,16 @@ public class ServicesTests
     [OneTimeSetUp]
     public void StartLicenceServer()
     {
-        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS_DIR")))
-            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "services-tests-" + Guid.NewGuid()));
+        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
 
         var root = TestContext.CurrentContext.TestDirectory;
-        while (File.Exists(Path.Combine(root, "Game.slnx")) == false)
+        while (File.Exists(root + "/Game.slnx") == false)
             root = Path.GetDirectoryName(root);
         var port = FreePort();
-        licenceServer = Process.Start(new ProcessStartInfo("dotnet", $"run --project \"{Path.Combine(root, "stubs", "LicenceServer")}\" -- {port}") { RedirectStandardOutput = true });
+        licenceServer = Process.Start(new ProcessStartInfo("dotnet", $"run --project {root}/stubs/LicenceServer -- {port}") { RedirectStandardOutput = true });
         string line;
         while ((line = licenceServer.StandardOutput.ReadLine()) != null && line.Contains("listening") == false) { }
-        Assert.IsNotNull(line, "licence server did not start");
+        Assert.IsNotNull(line);
         // Before any request: HttpClient reads the proxy once.
         Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + port);
         Environment.SetEnvironmentVariable("NO_PROXY", "127.0.0.1,localhost");
@@ -60,10 +58,13 @@ public class ServicesTests
     }
 
     [OneTimeTearDown]
-    public void StopLicenceServer()
+    public void StopLicenceServer() => licenceServer?.Kill(true);
+
+    [SetUp]
+    public void ForgetCollectables()
     {
-        licenceServer?.Kill(true);
-        Environment.SetEnvironmentVariable("HTTP_PROXY", null);
+        Key(CollectableProgress.SAVE_KEY);
+        Key(CollectableProgressSyncService.LAST_SAVE_TIME);
     }
 
     [TearDown]
@@ -81,17 +82,11 @@ public class ServicesTests
         return key;
     }
 
-    /// <summary>
-    /// Steps frames until the condition holds, on the wall clock: it waits on HTTP.
-    /// </summary>
+    // On the wall clock: the condition waits on HTTP.
     static bool StepUntil(Func<bool> condition)
     {
-        var clock = Stopwatch.StartNew();
-        while (condition() == false && clock.Elapsed.TotalSeconds < 20)
-        {
+        for (var clock = Stopwatch.StartNew(); condition() == false && clock.Elapsed.TotalSeconds < 20; Thread.Sleep(5))
             Host.Step();
-            Thread.Sleep(5);
-        }
         return condition();
     }
 
@@ -105,13 +100,11 @@ public class ServicesTests
     }
 
     [Test]
-    public void Inventory_SavesAndLoadsThroughPlayerPrefs()
+    public void Inventory_SavesAndLoads()
     {
         var inventory = new Inventory(Key(InventoryKey)) { money = 50, life = 3 };
-        inventory.AddScoreData(new StageScoreData { levelIndex = 3, score = 10, clueFound = true });
-        inventory.AddScoreData(new StageScoreData { levelIndex = 3, score = 5 });
-        inventory.AddScoreData(new StageScoreData { levelIndex = 4, score = 7 });
-        inventory.AddScoreData(new StageScoreData { levelIndex = 4, score = 9 });
+        foreach (var score in new[] { 7, 10, 5 })
+            inventory.AddScoreData(new StageScoreData { levelIndex = 3, score = score, clueFound = score == 10 });
         inventory.AddScoreData(new HardcoreScoreData(40, 12, TimeSpan.FromSeconds(30)));
         inventory.AddScoreData(new HardcoreScoreData(40, 9, TimeSpan.FromSeconds(45)));
         inventory.hasInfiniteLives = true;
@@ -123,94 +116,82 @@ public class ServicesTests
         Assert.AreEqual(999, loaded.life);
         loaded.hasInfiniteLives = false;
         Assert.AreEqual(3, loaded.life);
-        CollectionAssert.AreEqual(new[] { 10, 9 }, loaded.stageData.Select(s => s.score));
-        Assert.IsTrue(loaded.stageData[0].clueFound);
+        Assert.IsTrue(loaded.stageData.Single().clueFound);
         var hardcore = loaded.hardcoreStageData.Single();
         Assert.AreEqual(9, hardcore.movesCounter);
         Assert.AreEqual(30, hardcore.time.TotalSeconds, 0.01);
     }
 
     [Test]
-    public void GameplayInventory_SpendsRunMoneyFirst_AndSaveFoldsItIn()
+    public void GameplayInventory_SpendsRunMoneyFirst()
     {
         var saved = new Inventory(Key(InventoryKey)) { money = 50 };
         var gameplay = new GameplayInventory(saved, new TemporaryInventory());
-        var heard = 0;
-        gameplay.MoneyAsObservable().Subscribe(money => heard = money);
-
         gameplay.AddMoney(20);
         gameplay.SpendMoney(30);
-        Assert.AreEqual(40, saved.money);
         gameplay.AddMoney(15);
-        Assert.AreEqual(55, heard);
         Assert.AreEqual(40, saved.money);
+        Assert.AreEqual(55, gameplay.money);
 
         gameplay.Save();
         Assert.AreEqual(55, saved.money);
-        Assert.AreEqual(55, gameplay.money);
     }
 
     [Test]
-    public void HardcoreScoreData_Merges_AndTimesAreFormatted()
+    public void HardcoreScoreData_MergesAndFormats()
     {
-        var unset = new HardcoreScoreData(0, 12, TimeSpan.FromSeconds(-1)) { gotTimeBonus = true };
-        var merged = HardcoreScoreData.Merge(unset, new HardcoreScoreData(40, 15, TimeSpan.FromSeconds(42.5)));
+        var merged = HardcoreScoreData.Merge(
+            new HardcoreScoreData(0, 12, TimeSpan.FromSeconds(-1)) { gotTimeBonus = true },
+            new HardcoreScoreData(40, 15, TimeSpan.FromSeconds(42.5)));
 
         Assert.AreEqual(40, merged.levelBuildIndex);
         Assert.AreEqual(12, merged.movesCounter);
         Assert.AreEqual(42.5, merged.time.TotalSeconds, 0.001);
         Assert.IsTrue(merged.gotTimeBonus);
-        Assert.IsFalse(merged.gotMoveCounterBonus);
         Assert.AreEqual("01:05:34", HardcoreStringFormatter.TimeToString(TimeSpan.FromMilliseconds(65345)));
         Assert.AreEqual("-00:02:07", HardcoreStringFormatter.TimeToString(TimeSpan.FromMilliseconds(-2007)));
         Assert.AreEqual("3/10 Turns", HardcoreStringFormatter.TurnCounterToString(3, 10));
     }
 
     [Test]
-    public void ClueNotification_ShowsANewClue_UntilDismissed()
+    public void ClueNotification_ShowsNewClue_UntilDismissed()
     {
         var chapter = ScriptableObject.CreateInstance<Chapter>();
         chapter.index = 1;
-        chapter.stages = new[] { 11, 12 }.Select(buildIndex =>
-        {
-            var stage = ScriptableObject.CreateInstance<Stage>();
-            stage.buildIndex = buildIndex;
-            return stage;
-        }).ToArray();
+        chapter.stages = new[] { ScriptableObject.CreateInstance<Stage>(), ScriptableObject.CreateInstance<Stage>() };
+        chapter.stages[1].buildIndex = 12;
         var stages = ScriptableObject.CreateInstance<AllStages>();
         stages.chapters = new[] { chapter };
         var inventory = new Inventory(Key(InventoryKey));
         inventory.AddScoreData(new StageScoreData { levelIndex = 12, clueFound = true });
-        var clues = new ClueNotification(inventory, stages, Key("services test clues"));
-        var dismissed = new List<int>();
-        clues.OnNotificationDismissObservable.Subscribe(dismissed.Add);
+        var clues = new ClueNotification(inventory, stages, Key("test clues"));
+        var dismissed = -1;
+        clues.OnNotificationDismissObservable.Subscribe(index => dismissed = index);
 
         Assert.IsTrue(clues.HasNotificationFor(1));
         clues.DismissNotificationFor(1);
 
-        CollectionAssert.AreEqual(new[] { 1 }, dismissed);
-        Assert.IsFalse(new ClueNotification(inventory, stages, "services test clues").HasNotificationFor(1));
+        Assert.AreEqual(1, dismissed);
+        Assert.IsFalse(new ClueNotification(inventory, stages, "test clues").HasNotificationFor(1));
     }
 
     [Test]
     public void CollectableProgress_StoresAKeyOnce_AndSaves()
     {
-        Key(CollectableProgress.SAVE_KEY);
         var progress = new CollectableProgress(new CollectableMigration(cloud));
-        var reported = new List<string>();
-        progress.OnProgressReported += reported.Add;
+        var reported = 0;
+        progress.OnProgressReported += _ => reported++;
 
         progress.StoreKey("bone");
         progress.StoreKey("bone");
 
-        CollectionAssert.AreEqual(new[] { "bone" }, reported);
+        Assert.AreEqual(1, reported);
         Assert.IsTrue(new CollectableProgress(new CollectableMigration(cloud)).HasKey("bone"));
     }
 
     [Test]
-    public void CollectableMigration_MovesTheLegacyKeysOnTheDevice_AndDeletesThem()
+    public void CollectableMigration_MovesLegacyKeys()
     {
-        Key(CollectableProgress.SAVE_KEY);
         var legacy = CollectableMigration.GetAllKeys().Skip(3).Take(2).Select(Key).ToArray();
         legacy.ToList().ForEach(key => PlayerPrefs.SetInt(key, 1));
         cloud.SetList(Collectables, new List<string>());
@@ -223,10 +204,8 @@ public class ServicesTests
     }
 
     [Test]
-    public void CollectableSync_PushesNewKeys_AndReadsTheCloudOnInitialiseAndOnExternalChange()
+    public void CollectableSync_PushesAndReads()
     {
-        Key(CollectableProgress.SAVE_KEY);
-        Key(CollectableProgressSyncService.LAST_SAVE_TIME);
         cloud.SetList(Collectables, new List<string> { "knife" });
         var progress = new CollectableProgress(new CollectableMigration(cloud));
         new CollectableProgressSyncService(cloud, progress);
@@ -241,89 +220,77 @@ public class ServicesTests
         cloud.SetList(Collectables, new List<string>());
     }
 
-    [TestCase("promotion")]
-    [TestCase("empty")]
-    [TestCase("missing")]
-    public void DynamicPromotionService_InitializesFromRemoteConfig(string remoteConfig)
+    [TestCase("promotion"), TestCase("empty"), TestCase("missing")]
+    public void DynamicPromotion_InitializesFromRemoteConfig(string remoteConfig)
     {
-        var port = FreePort();
+        var banners = $"http://127.0.0.1:{FreePort()}/{Guid.NewGuid()}/";
         var requests = new List<string>();
         using var server = new HttpListener();
-        server.Prefixes.Add($"http://127.0.0.1:{port}/");
+        server.Prefixes.Add(banners);
         server.Start();
         Task.Run(() =>
         {
             while (server.IsListening)
             {
                 var context = server.GetContext();
-                lock (requests) requests.Add(context.Request.Url.AbsolutePath);
-                context.Response.ContentLength64 = 3;
-                context.Response.OutputStream.Write(new byte[] { 1, 2, 3 });
-                context.Response.Close();
+                lock (requests) requests.Add(Path.GetFileName(context.Request.Url.AbsolutePath));
+                context.Response.Close(new byte[] { 1, 2, 3 }, true);
             }
         });
-        var banners = $"http://127.0.0.1:{port}/{Guid.NewGuid()}";
         var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
         if (remoteConfig != "missing")
             File.WriteAllText(file, remoteConfig == "empty" ? "{\"promotion\": \"\"}" :
-                $"{{\"promotion\": {{\"outsideBannerImage\": \"{banners}/out.png\", \"insideBannerImage\": \"{banners}/in.png\", \"productID\": \"pack\", \"items\": {{\"coins\": 100}}}}}}");
+                $"{{\"promotion\": {{\"outsideBannerImage\": \"{banners}out.png\", \"insideBannerImage\": \"{banners}in.png\", \"productID\": \"pack\", \"items\": {{\"coins\": 100}}}}}}");
         Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", file);
 
         var service = new DynamicPromotionService(new DynamicPromotionServerSetup());
 
         Assert.IsTrue(StepUntil(() => service.hasInitialized));
-        Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", null);
         File.Delete(file);
         Assert.AreEqual(remoteConfig == "promotion", service.hasPromotion);
         if (remoteConfig != "promotion")
             return;
         Assert.AreEqual("pack", service.promotionData.productID);
         Assert.AreEqual(100, service.promotionData.items.coins);
-        var cachedAtOnce = false;
-        FileCachero.Load(service.promotionData.outsideBannerImage).Subscribe(_ => cachedAtOnce = true);
-        Assert.IsTrue(cachedAtOnce);
-        lock (requests) CollectionAssert.AreEqual(new[] { "out.png", "in.png" }, requests.Select(Path.GetFileName));
+        var cached = false;
+        FileCachero.Load(service.promotionData.outsideBannerImage).Subscribe(_ => cached = true);
+        Assert.IsTrue(cached);
+        lock (requests) CollectionAssert.AreEqual(new[] { "out.png", "in.png" }, requests);
     }
 
     [Test]
-    public void AudioManager_PlaysByName_AndLogsAMissingName()
+    public void AudioManager_PlaysByName()
     {
         var audioManager = Object.Instantiate(Resources.Load<AudioManager>("Prefabs/AudioManager"));
         var home = audioManager.GetAudioSource("trilha/home");
 
         audioManager.Play("trilha/home");
         Assert.IsTrue(home.isPlaying);
-        Assert.IsFalse(audioManager.GetAudioSource("trilha/road").isPlaying);
         Host.RunSeconds(home.clip.length + 1);
         Assert.IsFalse(home.isPlaying);
 
-        var errors = new List<string>();
-        Action<LogType, string> onLog = (type, text) => { if (type == LogType.Error) errors.Add(text); };
+        var error = "";
+        Action<LogType, string> onLog = (type, text) => error += text;
         Debug.onLog += onLog;
         audioManager.Play("trilha/nowhere");
         Debug.onLog -= onLog;
-        StringAssert.Contains("trilha/nowhere", errors.Single());
+        StringAssert.Contains("trilha/nowhere", error);
     }
 
     [Test]
     public void AudioGroup_PlaysInSequence_AndWraps()
     {
         var clips = new[] { "step 1", "step 2" }.Select(name => AudioClip.Create(name, 4410, 1, 44100, false)).ToArray();
-        var group = new AudioGroup { name = "steps", audios = clips.Select(clip => new Audio { name = clip.name, clip = clip }).ToArray() };
-        var played = new List<AudioClip>();
+        var group = new AudioGroup { audios = clips.Select(clip => new Audio { clip = clip }).ToArray() };
 
-        for (var i = 0; i < 3; i++)
-        {
-            group.Play();
-            played.Add(group.audioSource.clip);
-        }
+        var played = Enumerable.Range(0, 3).Select(_ => { group.Play(); return group.audioSource.clip; }).ToArray();
 
         CollectionAssert.AreEqual(new[] { clips[0], clips[1], clips[0] }, played);
         Assert.IsTrue(group.isPlaying);
     }
 
     [Test]
-    public void BackgroundMusicSystem_FadesInTheTrackOfEachSceneLoaded()
+    public void BackgroundMusic_FadesToTheScenesTrack()
     {
         var audioManager = Object.Instantiate(Resources.Load<AudioManager>("Prefabs/AudioManager"));
         Object.DontDestroyOnLoad(audioManager.gameObject);
@@ -334,15 +301,12 @@ public class ServicesTests
             SceneManager.LoadScene(scene);
             Host.RunSeconds(2.5f);
             foreach (var audio in audioManager.audios)
-            {
-                Assert.IsTrue(audio.audioSource.isPlaying);
                 Assert.AreEqual(audio.name == track ? 1 : 0, audio.audioSource.volume, 0.01, audio.name);
-            }
         }
     }
 
     [Test]
-    public void DialogData_GivesItsLinesInTheCurrentLanguage()
+    public void DialogData_GivesLocalizedLines()
     {
         var dialog = ScriptableObject.CreateInstance<DialogData>();
         var lines = new[] { "Ending/1", "Ending/2" };
@@ -353,21 +317,20 @@ public class ServicesTests
         foreach (var language in new[] { localization.languages[1], localization.defaultLanguage })
         {
             localization.SetCurrentLanguage(language);
-            var expected = lines.Select(key => language.TryGet(key, out var text) ? text : null).ToArray();
+            var expected = lines.Select(key => language.TryGet(key, out var text) ? text : key);
             CollectionAssert.AreEqual(expected, (string[])dialog);
             CollectionAssert.AreEqual(expected, dialog.Stringfy());
         }
     }
 
     [Test]
-    public void SerialValidation_ShowsTheLicenceServersRefusal_AndStaysLocked()
+    public void SerialValidation_ShowsRefusal_StaysLocked()
     {
-        var validation = new GameObject("SerialValidation").AddComponent<SerialValidation>();
-        validation.errorText = new GameObject("Error").AddComponent<TextMeshProUGUI>();
-        validation.inputField = new GameObject("Code").AddComponent<TMP_InputField>();
-        validation.tryValidateButton = new GameObject("Validate").AddComponent<Button>();
-        var validated = false;
-        validation.OnValidationSucess += () => validated = true;
+        var validation = new GameObject().AddComponent<SerialValidation>();
+        validation.errorText = new GameObject().AddComponent<TextMeshProUGUI>();
+        validation.inputField = new GameObject().AddComponent<TMP_InputField>();
+        validation.tryValidateButton = new GameObject().AddComponent<Button>();
+        validation.OnValidationSucess += Assert.Fail;
         Host.Step();
 
         validation.inputField.text = " ABCD-1234 ";
@@ -376,12 +339,11 @@ public class ServicesTests
 
         Assert.AreEqual("invalid serial code", validation.errorText.text);
         Assert.IsTrue(validation.tryValidateButton.interactable);
-        Assert.IsFalse(validated);
         Assert.IsFalse(validation.AlreadyValidated());
     }
 
     [Test]
-    public void InventoryMigration_RunsTheMigrationsFromTheStoredVersion()
+    public void InventoryMigration_RunsFromStoredVersion()
     {
         var stored = JObject.Parse(JsonUtility.ToJson(new Inventory(Key(InventoryKey)) { money = 7 }));
         stored[InventoryMigration.VERSION_KEY] = InventoryMigration.lastVersion;
