@@ -26,13 +26,6 @@ public class HardcoreLevelTests
     DiContainer container;
     Inventory inventory;
 
-    [OneTimeSetUp]
-    public void PrefsFolder()
-    {
-        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS_DIR")))
-            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "hardcore-tests-" + Guid.NewGuid()));
-    }
-
     [SetUp]
     public void NewLevelScene()
     {

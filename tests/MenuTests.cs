@@ -23,13 +23,6 @@ public class MenuTests
 {
     static readonly string[] keys = { Inventory.DefaultPlayerPrefsKey, "clueNotification", LifeProduction.PREFS_KEY, "game volume" };
 
-    [OneTimeSetUp]
-    public void PrefsInTemp()
-    {
-        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS_DIR")))
-            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "menu-tests"));
-    }
-
     [SetUp, TearDown]
     public void Clean()
     {

@@ -34,29 +34,9 @@ public class ServicesTests
 
     readonly List<string> keys = new List<string>();
     NativePluginsCloudSave cloud;
-    Process licenceServer;
 
     [OneTimeSetUp]
-    public void StartLicenceServer()
-    {
-        Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_DIR", Path.Combine(Path.GetTempPath(), "" + Guid.NewGuid()));
-
-        var root = TestContext.CurrentContext.TestDirectory;
-        while (File.Exists(root + "/Game.slnx") == false)
-            root = Path.GetDirectoryName(root);
-        var port = FreePort();
-        licenceServer = Process.Start(new ProcessStartInfo("dotnet", $"run --project {root}/stubs/LicenceServer -- {port}") { RedirectStandardOutput = true });
-        string line;
-        while ((line = licenceServer.StandardOutput.ReadLine()) != null && line.Contains("listening") == false) { }
-        Assert.IsNotNull(line);
-        // Before any request: HttpClient reads the proxy once.
-        Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + port);
-        Environment.SetEnvironmentVariable("NO_PROXY", "127.0.0.1");
-        cloud = new NativePluginsCloudSave();
-    }
-
-    [OneTimeTearDown]
-    public void StopLicenceServer() => licenceServer?.Kill(true);
+    public void StartCloud() => cloud = new NativePluginsCloudSave();
 
     [SetUp]
     public void ForgetCollectables()
@@ -86,15 +66,6 @@ public class ServicesTests
         for (var clock = Stopwatch.StartNew(); condition() == false && clock.Elapsed.TotalSeconds < 20; Thread.Sleep(5))
             Host.Step();
         return condition();
-    }
-
-    static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 
     [Test]
@@ -221,7 +192,7 @@ public class ServicesTests
     [TestCase("promotion"), TestCase("empty"), TestCase("missing")]
     public void DynamicPromotion_InitializesFromRemoteConfig(string remoteConfig)
     {
-        var banners = $"http://127.0.0.1:{FreePort()}/{Guid.NewGuid()}/";
+        var banners = $"http://127.0.0.1:{TestSetup.FreePort()}/{Guid.NewGuid()}/";
         var requests = new List<string>();
         using var server = new HttpListener();
         server.Prefixes.Add(banners);

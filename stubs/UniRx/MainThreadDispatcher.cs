@@ -40,7 +40,7 @@ namespace UniRx
         }
     }
 
-    /// <summary>Runs due actions from the dispatcher's Update, in due-time order; Now follows Time.time.</summary>
+    /// <summary>Runs due actions from the dispatcher's Update, in due-time order; Now is Time.time rounded to the millisecond.</summary>
     internal sealed class FrameScheduler : IScheduler
     {
         public static readonly FrameScheduler Instance = new FrameScheduler();
@@ -52,7 +52,7 @@ namespace UniRx
 
         sealed class Item : IDisposable
         {
-            public double due;
+            public long due;
             public long order;
             public Func<IDisposable> run;
             public bool cancelled;
@@ -65,7 +65,9 @@ namespace UniRx
             }
         }
 
-        public DateTimeOffset Now => origin + TimeSpan.FromSeconds(Time.time);
+        static long NowTicks => (long)Math.Round(Time.time * 1000.0) * TimeSpan.TicksPerMillisecond;
+
+        public DateTimeOffset Now => origin.AddTicks(NowTicks);
 
         public IDisposable Schedule<TState>(TState state, Func<IScheduler, TState, IDisposable> action)
             => Schedule(state, TimeSpan.Zero, action);
@@ -75,7 +77,7 @@ namespace UniRx
 
         public IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<IScheduler, TState, IDisposable> action)
         {
-            var item = new Item { due = Time.time + Math.Max(0, dueTime.TotalSeconds), order = order++ };
+            var item = new Item { due = NowTicks + Math.Max(0, dueTime.Ticks), order = order++ };
             item.run = () => action(this, state);
             queue.Add(item);
             _ = MainThreadDispatcher.Instance;
@@ -89,7 +91,7 @@ namespace UniRx
                 Item next = null;
                 foreach (var item in queue)
                 {
-                    if (item.due > Time.time + 1e-4) continue;
+                    if (item.due > NowTicks) continue;
                     if (next == null || item.due < next.due || (item.due == next.due && item.order < next.order)) next = item;
                 }
                 if (next == null) return;
