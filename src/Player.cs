@@ -46,9 +46,19 @@ public class Player : Entity, IEntity
             return;
         }
 
-        if (Input.GetMouseButton(0))
+        var camera = Camera.main;
+        // A press on a guard out of reach uses an item on it: the pistol if loaded, else a brick.
+        if (Input.GetMouseButtonDown(0) && camera
+            && Physics.Raycast(camera.ScreenPointToRay(Input.mousePosition), out var target, Mathf.Infinity, LayerMask.GetMask("Human"))
+            && target.transform.GetComponent<Human_V2>() is Human_V2 guard && Vector3.Distance(guard.position, position) > 1.5f)
         {
-            var camera = Camera.main;
+            if (!Shoot(guard))
+            {
+                ThrowBrick(guard);
+            }
+        }
+        else if (Input.GetMouseButton(0))
+        {
             if (camera && Physics.Raycast(camera.ScreenPointToRay(Input.mousePosition), out var hit, Mathf.Infinity, LayerMask.GetMask("Tile")))
             {
                 AddWaypoint(hit.transform.GetComponent<Tile>());

@@ -40,6 +40,26 @@ public class GameplayTests : EntityIntegrationTest_Base
     }
 
     [UnityTest]
+    public IEnumerator PressingAGuardOutOfReach_ThrowsABrick_AndEndsTheTurn()
+    {
+        var camera = Camera.main;
+        camera.transform.position = new Vector3(0, 10, -5);
+        camera.transform.LookAt(Vector3.forward);
+        var guard = Container.InstantiatePrefab(IntegrationTestUtil.GetHumanMeleePrefab(), tiles[2].position, Quaternion.identity, null).GetComponent<HumanMelee>();
+        typeof(Player).GetProperty("brickCount").SetValue(player, 1);
+        var itemUsed = false;
+        player.OnItemUsed += () => itemUsed = true;
+        yield return null;
+
+        Input.SetMouse(camera.WorldToScreenPoint(guard.position), true);
+        yield return null;
+
+        Assert.IsTrue(guard.isStunned);
+        Assert.IsTrue(itemUsed);
+        Assert.AreEqual(0, player.brickCount);
+    }
+
+    [UnityTest]
     public IEnumerator CrackedTile_BreaksUnderThePlayer_WhoFalls()
     {
         Object.DestroyImmediate(tiles[1].gameObject);

@@ -19,8 +19,6 @@ namespace UniRx
     {
         readonly rx::System.Reactive.Subjects.Subject<T> inner = new rx::System.Reactive.Subjects.Subject<T>();
 
-        public bool HasObservers => inner.HasObservers;
-
         public void OnNext(T value) => inner.OnNext(value);
 
         public void OnError(Exception error) => inner.OnError(error);
