@@ -1,9 +1,7 @@
+// Stand-in for the app store's billing service (see README): it is not rebuilt; every purchase answers "not purchased".
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Stand-in for the app store's billing, which is not rebuilt here: every purchase answers "not purchased".
-/// </summary>
 public static class Billing
 {
     /// <summary>
