@@ -22,20 +22,12 @@ namespace UniRx.Triggers
             public int LayerIndex { get; private set; }
         }
 
-        [NonSerialized] Subject<OnStateInfo> onStateEnter;
         [NonSerialized] Subject<OnStateInfo> onStateExit;
-
-        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-            onStateEnter?.OnNext(new OnStateInfo(animator, stateInfo, layerIndex));
-        }
 
         public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
             onStateExit?.OnNext(new OnStateInfo(animator, stateInfo, layerIndex));
         }
-
-        public IObservable<OnStateInfo> OnStateEnterAsObservable() => onStateEnter ??= new Subject<OnStateInfo>();
 
         public IObservable<OnStateInfo> OnStateExitAsObservable() => onStateExit ??= new Subject<OnStateInfo>();
     }

@@ -28,18 +28,12 @@ namespace UnityEngine
     {
         private readonly AnimatorState state;
 
-        internal AnimatorStateInfo(AnimatorState state, float normalizedTime)
+        internal AnimatorStateInfo(AnimatorState state)
         {
             this.state = state;
-            this.normalizedTime = normalizedTime;
         }
 
-        public float normalizedTime { get; }
-        public float length => state?.length ?? 0f;
         public int shortNameHash => state == null ? 0 : Animator.StringToHash(state.name);
-        public int fullPathHash => state == null ? 0 : Animator.StringToHash("Base Layer." + state.name);
-        public int tagHash => state == null ? 0 : Animator.StringToHash(state.tag ?? "");
-        public bool IsName(string name) => state != null && (name == state.name || name == "Base Layer." + state.name);
         public bool IsTag(string tag) => state != null && (state.tag ?? "") == tag;
     }
 
@@ -109,11 +103,8 @@ namespace UnityEngine
         public bool GetBool(int id) => Get(id) != 0;
         public void SetInteger(string name, int value) => Set(StringToHash(name), value);
         public void SetInteger(int id, int value) => Set(id, value);
-        public int GetInteger(string name) => (int) Get(StringToHash(name));
         public int GetInteger(int id) => (int) Get(id);
-        public void SetFloat(string name, float value) => Set(StringToHash(name), value);
         public void SetFloat(int id, float value) => Set(id, value);
-        public float GetFloat(string name) => (float) Get(StringToHash(name));
         public float GetFloat(int id) => (float) Get(id);
 
         /// <summary>Back to the default state (entered on the next frame) with parameters at their defaults and fresh behaviour copies.</summary>
@@ -219,11 +210,11 @@ namespace UnityEngine
 
         private float normalizedTime => state.length > 0 ? (float) (time / state.length) : cycle + 1;
 
-        private AnimatorStateInfo Info() => new AnimatorStateInfo(state, normalizedTime);
+        private AnimatorStateInfo Info() => new AnimatorStateInfo(state);
 
         private bool Holds(AnimatorTransition t)
         {
-            return t.conditions.All(c => c.exact ? values[c.hash] == c.value : (values[c.hash] != 0) == (c.value != 0));
+            return t.conditions.All(c => (values[c.hash] != 0) == (c.value != 0));
         }
 
         private bool UsesTrigger(AnimatorTransition t)

@@ -68,19 +68,13 @@ namespace UnityEngine
     {
         internal AnimatorState from;
         internal AnimatorState to;
-        internal readonly List<(int hash, int value, bool exact)> conditions = new List<(int, int, bool)>();
+        internal readonly List<(int hash, int value)> conditions = new List<(int, int)>();
 
         public AnimatorTransition When(string parameter) => When(parameter, true);
 
         public AnimatorTransition When(string parameter, bool value)
         {
-            conditions.Add((Animator.StringToHash(parameter), value ? 1 : 0, false));
-            return this;
-        }
-
-        public AnimatorTransition When(string parameter, int value)
-        {
-            conditions.Add((Animator.StringToHash(parameter), value, true));
+            conditions.Add((Animator.StringToHash(parameter), value ? 1 : 0));
             return this;
         }
     }

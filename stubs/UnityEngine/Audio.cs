@@ -10,13 +10,12 @@ namespace UnityEngine
         }
 
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length => frequency > 0 ? (float) samples / frequency : 0f;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 
@@ -26,21 +25,17 @@ namespace UnityEngine
         [SerializeField] private float m_Volume = 1f;
         [SerializeField] private float m_Pitch = 1f;
         [SerializeField] private bool m_Loop;
-        [SerializeField] private bool m_Mute;
         [SerializeField] private bool m_PlayOnAwake = true;
 
         [NonSerialized] private bool playing;
-        [NonSerialized] private bool paused;
         [NonSerialized] private float oneShotLeft;
 
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public float volume { get => m_Volume; set => m_Volume = Math.Clamp(value, 0f, 1f); }
         public float pitch { get => m_Pitch; set => m_Pitch = Math.Clamp(value, -3f, 3f); }
         public bool loop { get => m_Loop; set => m_Loop = value; }
-        public bool mute { get => m_Mute; set => m_Mute = value; }
-        public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
         public float time { get; set; }
-        public bool isPlaying => (playing && !paused) || oneShotLeft > 0;
+        public bool isPlaying => playing || oneShotLeft > 0;
 
         public void Play()
         {
@@ -49,26 +44,14 @@ namespace UnityEngine
                 return;
             }
             playing = true;
-            paused = false;
             time = 0;
         }
 
         public void Stop()
         {
             playing = false;
-            paused = false;
             oneShotLeft = 0;
             time = 0;
-        }
-
-        public void Pause()
-        {
-            paused = playing;
-        }
-
-        public void UnPause()
-        {
-            paused = false;
         }
 
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
@@ -98,7 +81,7 @@ namespace UnityEngine
         {
             var deltaTime = Time.unscaledDeltaTime;
             oneShotLeft -= deltaTime;
-            if (!playing || paused)
+            if (!playing)
             {
                 return;
             }
@@ -122,6 +105,5 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

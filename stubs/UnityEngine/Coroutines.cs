@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutine yield types (see README): YieldInstruction, Coroutine, WaitForSeconds, WaitUntil, WWW...
+// Stand-in for Unity's coroutine yield types (see README): YieldInstruction, Coroutine, WaitForSeconds, WWW...
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal object wait;
         internal int resumeFrame;
         internal bool done;
@@ -46,20 +45,6 @@ namespace UnityEngine
         public virtual void Reset()
         {
         }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) => this.predicate = predicate;
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) => this.predicate = predicate;
-        public override bool keepWaiting => predicate();
     }
 
     /// <summary>A real HTTP GET (HttpClient, so HTTP_PROXY is honoured); completion is seen on frame steps.</summary>
@@ -92,7 +77,6 @@ namespace UnityEngine
 
         public string url { get; }
         public bool isDone => request.IsCompleted;
-        public float progress => isDone ? 1f : 0f;
         public string error => isDone ? request.Result.Item2 : null;
         public byte[] bytes => isDone ? request.Result.Item1 : new byte[0];
         public string text => System.Text.Encoding.UTF8.GetString(bytes);

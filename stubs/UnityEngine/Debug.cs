@@ -26,41 +26,20 @@ namespace UnityEngine
             }
             else
             {
-                Console.Error.WriteLine(type == LogType.Warning ? "Warning: " + text : text);
+                Console.Error.WriteLine(text);
             }
             onLog?.Invoke(type, text);
         }
 
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
         public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f)
-        {
-        }
     }
 
     /// <summary>The virtual clock: each frame step adds a fixed 1/60 s (scaled by timeScale).</summary>
@@ -82,25 +61,9 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
-    }
-
     public static class Application
     {
         public static bool isPlaying => true;
-        public static RuntimePlatform platform =>
-            OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer :
-            OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-        public static string version { get; set; } = "1.0";
         public static string persistentDataPath => System.IO.Path.GetTempPath();
 
         public static void Quit() => Host.quitRequested = true;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.GameObject (see README): components, activation, tags, layers, Find.
+// Stand-in for Unity's UnityEngine.GameObject (see README): components, activation, tags, layers.
 using System;
 using System.Collections.Generic;
 
@@ -39,7 +39,6 @@ namespace UnityEngine
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public int layer { get; set; }
-        public SceneManagement.Scene scene => IsAsset ? default : SceneManagement.SceneManager.GetActiveScene();
 
         public string tag
         {
@@ -96,7 +95,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (Type t in new[] { req.m_Type0, req.m_Type1 })
                 {
                     if (t != null && !t.IsAbstract && GetComponent(t) == null)
                     {
@@ -157,21 +156,12 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public Component[] GetComponents(Type type) => components.FindAll(type.IsInstanceOfType).ToArray();
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             T[] all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default;
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            var list = new List<Component>();
-            Collect(type, false, list);
-            return list.Count > 0 ? list[0] : null;
         }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -231,18 +221,6 @@ namespace UnityEngine
                 }
             }
             return list.ToArray();
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in Host.FindAll(typeof(GameObject)))
-            {
-                if (go.name == name)
-                {
-                    return go;
-                }
-            }
-            return null;
         }
     }
 }

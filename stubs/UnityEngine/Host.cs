@@ -368,7 +368,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(IEnumerator routine, MonoBehaviour owner, bool keepError = false)
         {
-            var co = new Coroutine { owner = owner, routine = routine, keepError = keepError };
+            var co = new Coroutine { owner = owner, keepError = keepError };
             co.stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -481,11 +481,6 @@ namespace UnityEngine
                 co.done = true;
                 coroutines.Remove(co);
             }
-        }
-
-        internal static void StopCoroutine(IEnumerator routine, MonoBehaviour owner)
-        {
-            StopCoroutine(coroutines.Find(c => c.routine == routine && c.owner == (object)owner));
         }
 
         internal static void StopAllCoroutines(MonoBehaviour owner)

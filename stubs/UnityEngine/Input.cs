@@ -14,8 +14,8 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
+        public Vector2 position { get; }
+        public TouchPhase phase { get; }
     }
 
     public enum KeyCode
@@ -29,7 +29,6 @@ namespace UnityEngine
     public static class Input
     {
         static Touch[] touches = new Touch[0];
-        static Touch[] nextTouches;
         static readonly bool[] held = new bool[3];
         static readonly bool[] down = new bool[3];
         static readonly bool[] up = new bool[3];
@@ -46,7 +45,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => held[button];
         public static bool GetMouseButtonDown(int button) => down[button];
         public static bool GetMouseButtonUp(int button) => up[button];
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
 
         /// <summary>Stand-in only: moves the mouse; a change of the pressed state gives Down or Up for the next frame.</summary>
@@ -59,17 +57,6 @@ namespace UnityEngine
                 (pressed ? nextDown : nextUp)[button] = true;
             }
         }
-
-        /// <summary>Stand-in only: a press and release at one place, both seen in the next frame.</summary>
-        public static void Click(Vector3 position, int button = 0)
-        {
-            mousePosition = position;
-            nextDown[button] = true;
-            nextUp[button] = true;
-        }
-
-        /// <summary>Stand-in only: the touches seen from the next frame on.</summary>
-        public static void SetTouches(params Touch[] value) => nextTouches = value ?? new Touch[0];
 
         /// <summary>Stand-in only: presses or releases a key; the change is seen in the next frame.</summary>
         public static void SetKey(KeyCode key, bool pressed)
@@ -98,26 +85,6 @@ namespace UnityEngine
                 nextDown[i] = nextUp[i] = false;
             }
             Swap(keysDown, nextKeysDown);
-            if (nextTouches != null)
-            {
-                touches = nextTouches;
-                nextTouches = null;
-            }
-            else if (touches.Length > 0)
-            {
-                var kept = new List<Touch>();
-                foreach (Touch t in touches)
-                {
-                    if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
-                    {
-                        continue;
-                    }
-                    Touch s = t;
-                    s.phase = TouchPhase.Stationary;
-                    kept.Add(s);
-                }
-                touches = kept.ToArray();
-            }
         }
 
         static void Swap(HashSet<KeyCode> now, HashSet<KeyCode> next)
@@ -129,8 +96,6 @@ namespace UnityEngine
 
         internal static void ResetState()
         {
-            touches = new Touch[0];
-            nextTouches = null;
             for (int i = 0; i < 3; i++)
             {
                 held[i] = down[i] = up[i] = nextDown[i] = nextUp[i] = false;

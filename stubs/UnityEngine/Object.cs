@@ -84,7 +84,6 @@ namespace UnityEngine
         }
 
         public static void DestroyImmediate(Object obj) => Host.Destroy(obj, true);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Host.Destroy(obj, true);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -122,24 +121,13 @@ namespace UnityEngine
 
         public GameObject gameObject => owner;
         public Transform transform => owner?.transform;
-        public string tag
-        {
-            get => owner.tag;
-            set => owner.tag = value;
-        }
 
         public bool CompareTag(string tag) => owner.CompareTag(tag);
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
-        public Component[] GetComponents(Type type) => owner.GetComponents(type);
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type) => owner.GetComponentInChildren(type);
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public T GetComponentInParent<T>(bool includeInactive) => owner.GetComponentInParent<T>(includeInactive);
         public T[] GetComponentsInParent<T>() => owner.GetComponentsInParent<T>();
     }
 
@@ -184,8 +172,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) => Host.StopCoroutine(routine);
-        public void StopCoroutine(IEnumerator routine) => Host.StopCoroutine(routine, this);
-        public void StopAllCoroutines() => Host.StopAllCoroutines(this);
     }
 
     public class ScriptableObject : Object

@@ -13,17 +13,6 @@ namespace UnityEngine
             { 8, "Player" }, { 9, "Human" }, { 10, "Wall" }, { 11, "Interactable" }
         };
 
-        [SerializeField] int m_Mask;
-
-        public int value
-        {
-            get => m_Mask;
-            set => m_Mask = value;
-        }
-
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
-
         public static int NameToLayer(string layerName)
         {
             foreach (KeyValuePair<int, string> pair in names)
@@ -45,8 +34,6 @@ namespace UnityEngine
             names[layer] = layerName;
             return layer;
         }
-
-        public static string LayerToName(int layer) => names.TryGetValue(layer, out string n) ? n : "";
 
         public static int GetMask(params string[] layerNames)
         {
@@ -81,7 +68,6 @@ namespace UnityEngine
             set => dir = value.normalized;
         }
 
-        public Vector3 GetPoint(float distance) => origin + dir * distance;
         public override string ToString() => "Origin: " + origin + ", Dir: " + dir;
     }
 
@@ -89,15 +75,11 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Transform transform => collider ? collider.transform : null;
-        public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
 
         internal virtual void GetBox(out Vector3 min, out Vector3 max)
         {
@@ -130,12 +112,6 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5;
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) =>
-            Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) =>
-            Raycast(ray.origin, ray.direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) =>
             Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 
@@ -156,19 +132,18 @@ namespace UnityEngine
                     continue;
                 }
                 col.GetBox(out Vector3 min, out Vector3 max);
-                if (Intersect(origin, d, min, max, out float dist, out Vector3 normal) && dist <= maxDistance && dist < best)
+                if (Intersect(origin, d, min, max, out float dist) && dist <= maxDistance && dist < best)
                 {
                     best = dist;
-                    hitInfo = new RaycastHit { collider = col, distance = dist, point = origin + d * dist, normal = normal };
+                    hitInfo = new RaycastHit { collider = col };
                 }
             }
             return hitInfo.collider != null;
         }
 
-        static bool Intersect(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float dist, out Vector3 normal)
+        static bool Intersect(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float dist)
         {
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-            normal = Vector3.zero;
             dist = 0f;
             for (int i = 0; i < 3; i++)
             {
@@ -181,17 +156,13 @@ namespace UnityEngine
                     continue;
                 }
                 float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
-                float sign = -1f;
                 if (t1 > t2)
                 {
                     (t1, t2) = (t2, t1);
-                    sign = 1f;
                 }
                 if (t1 > tmin)
                 {
                     tmin = t1;
-                    normal = Vector3.zero;
-                    normal[i] = sign;
                 }
                 tmax = Math.Min(tmax, t2);
             }
@@ -215,10 +186,5 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to)
         {
         }
-
-        public static void DrawSphere(Vector3 center, float radius)
-        {
-        }
-
     }
 }

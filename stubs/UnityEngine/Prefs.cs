@@ -62,21 +62,11 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) =>
             Values.TryGetValue(key, out JToken v) && v.Type == JTokenType.String ? (string)v : defaultValue;
-        public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) =>
             Values.TryGetValue(key, out JToken v) && v.Type == JTokenType.Integer ? (int)v : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) =>
-            Values.TryGetValue(key, out JToken v) && v.Type == JTokenType.Float ? (float)v : defaultValue;
 
         public static void SetString(string key, string value) => Set(key, new JValue(value ?? ""));
         public static void SetInt(string key, int value) => Set(key, new JValue(value));

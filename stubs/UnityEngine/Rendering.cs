@@ -1,4 +1,4 @@
-// Stand-in for Unity's rendering types (Renderer, MeshRenderer, SkinnedMeshRenderer, Material, Sprite, ParticleSystem, CanvasGroup, Canvas, Video.VideoPlayer) (see README): they keep their values; nothing is drawn.
+// Stand-in for Unity's rendering types (Renderer, Material, Sprite, ParticleSystem, CanvasGroup, Video.VideoPlayer) (see README): they keep their values; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,11 +18,8 @@ namespace UnityEngine
         public Material(Material source)
         {
             name = source.name;
-            color = source.color;
             floats = new Dictionary<string, float>(source.floats);
         }
-
-        public Color color { get; set; } = Color.white;
 
         public void SetFloat(string name, float value) => floats[name] = value;
 
@@ -33,16 +30,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField] private Material[] m_Materials = new Material[0];
-        [SerializeField] private bool m_Enabled = true;
         [NonSerialized] private bool instanced;
-
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-
-        public Material sharedMaterial
-        {
-            get => sharedMaterials.FirstOrDefault();
-            set => sharedMaterials = new[] { value };
-        }
 
         public Material[] sharedMaterials
         {
@@ -60,13 +48,13 @@ namespace UnityEngine
             {
                 if (sharedMaterials.Length == 0)
                 {
-                    sharedMaterial = new Material(name);
+                    sharedMaterials = new[] { new Material(name) };
                 }
                 return materials[0];
             }
             set
             {
-                sharedMaterial = value;
+                sharedMaterials = new[] { value };
                 instanced = true;
             }
         }
@@ -90,14 +78,6 @@ namespace UnityEngine
         }
     }
 
-    public class MeshRenderer : Renderer
-    {
-    }
-
-    public class SkinnedMeshRenderer : Renderer
-    {
-    }
-
     public class Sprite : Object
     {
         private Sprite()
@@ -110,26 +90,18 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
-        public void Play() => isPlaying = true;
-
-        public void Stop() => isPlaying = false;
+        public void Play()
+        {
+        }
     }
 
     public class CanvasGroup : Behaviour
     {
         [SerializeField] private float m_Alpha = 1f;
         [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private bool m_BlocksRaycasts = true;
 
         public float alpha { get => m_Alpha; set => m_Alpha = Math.Clamp(value, 0f, 1f); }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
-    }
-
-    public class Canvas : Behaviour
-    {
     }
 }
 

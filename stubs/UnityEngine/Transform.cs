@@ -33,24 +33,6 @@ namespace UnityEngine
             set => localPos = value;
         }
 
-        public Quaternion localRotation
-        {
-            get => localRot;
-            set => localRot = value;
-        }
-
-        public Vector3 localScale
-        {
-            get => localScl;
-            set => localScl = value;
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get => localRot.eulerAngles;
-            set => localRot = Quaternion.Euler(value);
-        }
-
         public Vector3 position
         {
             get => parentTransform == null ? localPos : parentTransform.TransformPoint(localPos);
@@ -153,23 +135,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                localRotation = localRot * q;
-            }
-            else
-            {
-                rotation = rotation * (Quaternion.Inverse(rotation) * q * rotation);
-            }
-        }
-
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-
         public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
@@ -178,7 +143,6 @@ namespace UnityEngine
             rotation = Quaternion.AngleAxis(angle, worldAxis) * rotation;
         }
 
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
@@ -191,7 +155,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 

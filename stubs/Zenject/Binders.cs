@@ -63,8 +63,6 @@ namespace Zenject
                 ?? throw new ZenjectException($"The prefab '{prefab}' has no component of type '{type}'."));
         }
 
-        public ScopeConcreteIdArgConditionCopyNonLazyBinder FromNew() => From(null);
-
         internal ScopeConcreteIdArgConditionCopyNonLazyBinder From(Func<DiContainer, object> create)
         {
             binding.create = create;

@@ -20,25 +20,7 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() => enabled && gameObject.activeInHierarchy;
     }
 
-    public class EventSystem : UIBehaviour
+    public class PointerEventData
     {
-        public static EventSystem current { get; set; }
-    }
-
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem)
-        {
-        }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
-        {
-        }
-
-        public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine.SceneManagement
         public string name { get; }
         public int buildIndex { get; }
 
-        public bool IsValid() => name != null;
         public bool Equals(Scene other) => name == other.name && buildIndex == other.buildIndex;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
         public override int GetHashCode() => HashCode.Combine(name, buildIndex);
@@ -36,8 +35,6 @@ namespace UnityEngine.SceneManagement
         static Scene? pending;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-
-        public static int sceneCountInBuildSettings => buildList.Count;
 
         /// <summary>Stand-in only: the scenes of the build, index to name.</summary>
         public static void SetBuildList(params string[] names)
@@ -60,19 +57,6 @@ namespace UnityEngine.SceneManagement
                 return;
             }
             Load(ByIndex(sceneBuildIndex));
-        }
-
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            int index = buildList.FindIndex(n => n == sceneName || n.EndsWith("/" + sceneName, StringComparison.Ordinal));
-            if (index < 0)
-            {
-                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build list");
-                return;
-            }
-            Load(ByIndex(index));
         }
 
         static void Load(Scene scene)

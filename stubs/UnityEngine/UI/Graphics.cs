@@ -14,20 +14,16 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private float m_FillAmount = 1f;
         [NonSerialized] private Sprite m_OverrideSprite;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; set => m_OverrideSprite = value; }
-        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Math.Clamp(value, 0f, 1f); }
     }
 
     public class ScrollRect : UIBehaviour
     {
         [SerializeField] private float m_VerticalNormalizedPosition = 1f;
-        [SerializeField] private float m_HorizontalNormalizedPosition;
 
         public float verticalNormalizedPosition { get => m_VerticalNormalizedPosition; set => m_VerticalNormalizedPosition = Math.Clamp(value, 0f, 1f); }
-        public float horizontalNormalizedPosition { get => m_HorizontalNormalizedPosition; set => m_HorizontalNormalizedPosition = Math.Clamp(value, 0f, 1f); }
     }
 }

@@ -64,8 +64,6 @@ namespace UnityEngine.UI
         [SerializeField] private float m_Value;
         [NonSerialized] private SliderEvent m_OnValueChanged;
 
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
         public float value { get => m_Value; set => Set(value, true); }
 
@@ -74,8 +72,6 @@ namespace UnityEngine.UI
             get => m_OnValueChanged ??= new SliderEvent();
             set => m_OnValueChanged = value;
         }
-
-        public void SetValueWithoutNotify(float input) => Set(input, false);
 
         private void Set(float input, bool notify)
         {
