@@ -105,21 +105,8 @@ namespace Sirenix.OdinInspector
         public CustomContextMenuAttribute(string menuItem, string action) { }
     }
 
-    public struct ValueDropdownItem<T>
+    public class ValueDropdownList<T>
     {
-        public string Text;
-        public T Value;
-
-        public ValueDropdownItem(string text, T value)
-        {
-            Text = text;
-            Value = value;
-        }
-    }
-
-    public class ValueDropdownList<T> : List<ValueDropdownItem<T>>
-    {
-        public void Add(string text, T value) => Add(new ValueDropdownItem<T>(text, value));
     }
 
     /// <summary>In Odin, serializes what Unity cannot; here a plain MonoBehaviour.</summary>

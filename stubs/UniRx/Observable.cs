@@ -173,9 +173,6 @@ namespace UniRx
 
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext) => RxSubscribe.Subscribe(source, onNext);
 
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError)
-            => RxSubscribe.Subscribe(source, onNext, onError);
-
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted)
             => RxSubscribe.Subscribe(source, onNext, onCompleted);
 

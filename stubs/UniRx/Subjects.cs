@@ -35,15 +35,6 @@ namespace UniRx
     {
         [NonSerialized] Subject<int> countChanged;
 
-        public ReactiveCollection()
-        {
-        }
-
-        public ReactiveCollection(IEnumerable<T> collection)
-        {
-            foreach (var item in collection) Add(item);
-        }
-
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
@@ -84,11 +75,7 @@ namespace UniRx
         public ObservableYieldInstruction(IObservable<T> source, bool reThrowOnError)
         {
             this.reThrowOnError = reThrowOnError;
-            subscription = source.Subscribe(v =>
-            {
-                HasResult = true;
-                Result = v;
-            }, e =>
+            subscription = source.Subscribe(_ => { }, e =>
             {
                 Error = e;
                 IsDone = true;
@@ -97,10 +84,8 @@ namespace UniRx
 
         public bool IsDone { get; private set; }
         public bool IsCanceled { get; private set; }
-        public bool HasResult { get; private set; }
         public bool HasError => Error != null;
         public Exception Error { get; private set; }
-        public T Result { get; private set; }
 
         public object Current => null;
 

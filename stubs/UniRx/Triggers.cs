@@ -10,23 +10,19 @@ namespace UniRx.Triggers
     {
         public class OnStateInfo
         {
-            public OnStateInfo(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+            public OnStateInfo(AnimatorStateInfo stateInfo)
             {
-                Animator = animator;
                 StateInfo = stateInfo;
-                LayerIndex = layerIndex;
             }
 
-            public Animator Animator { get; private set; }
             public AnimatorStateInfo StateInfo { get; private set; }
-            public int LayerIndex { get; private set; }
         }
 
         [NonSerialized] Subject<OnStateInfo> onStateExit;
 
         public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
-            onStateExit?.OnNext(new OnStateInfo(animator, stateInfo, layerIndex));
+            onStateExit?.OnNext(new OnStateInfo(stateInfo));
         }
 
         public IObservable<OnStateInfo> OnStateExitAsObservable() => onStateExit ??= new Subject<OnStateInfo>();

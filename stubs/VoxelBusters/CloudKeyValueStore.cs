@@ -50,8 +50,6 @@ namespace VoxelBusters.NativePlugins
         public static string GetString(string key) =>
             values[key] is JValue v && v.Type == JTokenType.String ? (string)v : null;
 
-        public static void SetString(string key, string value) => values[key] = value;
-
         /// <summary>A List&lt;object&gt; of strings, as the plugin hands back; null when the key is absent.</summary>
         public static IList GetList(string key) =>
             values[key] is JArray a ? a.Select(t => (object)(string)t).ToList() : null;

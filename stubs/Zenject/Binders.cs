@@ -1,4 +1,4 @@
-// Stand-in for Zenject's fluent binders (see README): Bind → WithId → To → From* → AsSingle/AsTransient/AsCached → NonLazy, the chain collapsed to the links used.
+// Stand-in for Zenject's fluent binders (see README): Bind → WithId → To → From* → AsSingle/AsTransient → NonLazy, the chain collapsed to the links used.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -32,8 +32,6 @@ namespace Zenject
         public NonLazyBinder AsSingle() => WithScope(Binding.Scope.Single);
 
         public NonLazyBinder AsTransient() => WithScope(Binding.Scope.Transient);
-
-        public NonLazyBinder AsCached() => WithScope(Binding.Scope.Cached);
 
         NonLazyBinder WithScope(Binding.Scope scope)
         {

@@ -135,17 +135,6 @@ namespace Zenject
 
         public TContract Resolve<TContract>() => (TContract)Resolve(typeof(TContract), null, false);
 
-        public TContract ResolveId<TContract>(object id) => (TContract)Resolve(typeof(TContract), id, false);
-
-        public TContract TryResolve<TContract>() where TContract : class => (TContract)Resolve(typeof(TContract), null, true);
-
-        public List<TContract> ResolveAll<TContract>()
-        {
-            var all = new List<TContract>();
-            for (var c = this; c != null; c = c.parent) all.AddRange(c.ResolveOwn(typeof(TContract)).Cast<TContract>());
-            return all;
-        }
-
         internal IEnumerable<object> ResolveOwn(Type contract)
         {
             return bindings.Where(b => b.id == null && b.contracts.Contains(contract)).ToList().Select(b => b.Get(this));

@@ -29,8 +29,6 @@ namespace Zenject
 
         public void Listen(Action listener) => listeners += listener;
 
-        public void Unlisten(Action listener) => listeners -= listener;
-
         public void Fire()
         {
             CheckDeclared();
@@ -48,8 +46,6 @@ namespace Zenject
 
         public void Listen(Action<TParam1> listener) => listeners += listener;
 
-        public void Unlisten(Action<TParam1> listener) => listeners -= listener;
-
         public void Fire(TParam1 p1)
         {
             CheckDeclared();
@@ -60,19 +56,13 @@ namespace Zenject
 
     public abstract class Signal<TParam1, TParam2, TDerived> : SignalBase where TDerived : Signal<TParam1, TParam2, TDerived>
     {
-        event Action<TParam1, TParam2> listeners;
         event Action<Tuple<TParam1, TParam2>> stream;
 
         public IObservable<Tuple<TParam1, TParam2>> AsObservable => Observable.FromEvent<Tuple<TParam1, TParam2>>(h => stream += h, h => stream -= h);
 
-        public void Listen(Action<TParam1, TParam2> listener) => listeners += listener;
-
-        public void Unlisten(Action<TParam1, TParam2> listener) => listeners -= listener;
-
         public void Fire(TParam1 p1, TParam2 p2)
         {
             CheckDeclared();
-            listeners?.Invoke(p1, p2);
             stream?.Invoke(Tuple.Create(p1, p2));
         }
     }
