@@ -1,12 +1,15 @@
 using System;
+using System.Linq;
+using Entities.Human;
 using Extensions;
 using UniRx;
 using Zenject;
 
 /// <summary>
 /// Runs the enemies' turn after each of the player's: when the player ends a turn, every living
-/// enemy processes its turn, one after another, then TurnChangedSignal fires. Also saves and
-/// rewinds every rewindable's turn for undo.
+/// enemy processes its turn, one after another, then TurnChangedSignal fires and the guards work out
+/// the tiles they see (against which the player's planned path is checked). Also saves and rewinds
+/// every rewindable's turn for undo.
 /// </summary>
 public class GameTurnManager
 {
@@ -27,16 +30,15 @@ public class GameTurnManager
         this.enemies = enemies;
     }
 
-    public bool enemiesActing => actingEnemyIndex >= 0;
-
     public void Initialize()
     {
         playerEndTurnSignal.AsObservable.Subscribe(_ => BeginEnemiesTurn());
+        UpdateSight();
     }
 
     void BeginEnemiesTurn()
     {
-        if (!enemiesActing)
+        if (!CanSkipTurn())
             ProcessEnemyFrom(0);
     }
 
@@ -68,7 +70,14 @@ public class GameTurnManager
     {
         actingEnemyIndex = -1;
         enemyTurn = null;
+        UpdateSight();
         turnChangedSignal.Fire();
+    }
+
+    void UpdateSight()
+    {
+        foreach (var guard in enemies.OfType<Human_V2>())
+            guard.GetVisibleTiles();
     }
 
     void CancelEnemiesTurn()
@@ -89,7 +98,7 @@ public class GameTurnManager
     /// </summary>
     public void UndoLastTurn()
     {
-        var wasActing = enemiesActing;
+        var wasActing = CanSkipTurn();
         CancelEnemiesTurn();
 
         foreach (var rewindable in turnRewindables)
@@ -97,9 +106,11 @@ public class GameTurnManager
 
         if (wasActing)
             EndEnemiesTurn();
+        else
+            UpdateSight();
     }
 
-    public bool CanSkipTurn() => enemiesActing;
+    public bool CanSkipTurn() => actingEnemyIndex >= 0;
 
     /// <summary>
     /// Ends the enemies' turn at once: the acting enemy and those still to act jump to where
@@ -107,7 +118,7 @@ public class GameTurnManager
     /// </summary>
     public bool SkipEnemiesTurn()
     {
-        if (!enemiesActing)
+        if (!CanSkipTurn())
             return true;
 
         CancelEnemiesTurn();
@@ -118,13 +129,16 @@ public class GameTurnManager
             if (enemies[i].isDead)
                 continue;
 
-            // An enemy still to act picks its step when its turn begins, so the turn is begun first.
+            // An enemy still to act picks its step when its turn begins, so the turn is begun first;
+            // one whose turn is over at once is not skipped again.
+            var done = false;
             if (i > actingEnemyIndex)
-                enemies[i].ProcessTurn().Subscribe().Dispose();
-            playerSurvived &= enemies[i].SkipTurnAnimation();
+                enemies[i].ProcessTurn().Subscribe(_ => { }, () => done = true).Dispose();
+            if (!done)
+                playerSurvived &= enemies[i].SkipTurnAnimation();
         }
 
         EndEnemiesTurn();
-        return playerSurvived;
+        return playerSurvived && !player.isDead;
     }
 }

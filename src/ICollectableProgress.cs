@@ -4,6 +4,4 @@
 public interface ICollectableProgress
 {
     void StoreKey(string key);
-
-    bool HasKey(string key);
 }

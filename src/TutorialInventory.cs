@@ -2,14 +2,11 @@ using System;
 using UniRx;
 
 /// <summary>
-/// The tutorial's inventory: lives never run out and a bullet is always at hand once the pistol
-/// is given; nothing is saved.
+/// The tutorial's inventory: lives never run out and there is no pistol; nothing is saved.
 /// </summary>
 public class TutorialInventory : IInventory
 {
     readonly Subject<int> moneyChanged = new Subject<int>();
-    readonly Subject<bool> gotPistolChanged = new Subject<bool>();
-    bool m_gotPistol;
 
     public int life
     {
@@ -21,15 +18,7 @@ public class TutorialInventory : IInventory
 
     public int money { get; private set; }
 
-    public bool gotPistol
-    {
-        get => m_gotPistol;
-        set
-        {
-            m_gotPistol = value;
-            gotPistolChanged.OnNext(value);
-        }
-    }
+    public bool gotPistol => false;
 
     public bool hasInfiniteLives => true;
 
@@ -63,5 +52,5 @@ public class TutorialInventory : IInventory
 
     public IObservable<int> BulletsAsObservable() => Observable.Return(bullets);
 
-    public IObservable<bool> GotPistolAsObservable() => gotPistolChanged;
+    public IObservable<bool> GotPistolAsObservable() => Observable.Return(gotPistol);
 }

@@ -23,14 +23,14 @@ public class GameTurnManagerTests : EntityIntegrationTest_Base
     GameTurnManager turnManager;
     bool turnChanged;
 
-    IEnumerator BeginEnemiesTurn()
+    IEnumerator BeginEnemiesTurn(params IEnemy[] after)
     {
         tiles = Enumerable.Range(0, 3).Select(i => CreateTile(Vector3.forward * i)).ToArray();
         zombie = Container.InstantiatePrefab(IntegrationTestUtil.GetZombie(), Vector3.zero, Quaternion.identity, null).GetComponent<Zombie>();
         zombie.brainLoop = ZombieLoop.Create(ZombieAction.Walk(1));
         yield return null;
 
-        turnManager = new GameTurnManager(player, new ITurnRewindable[] { zombie }, new IEnemy[] { zombie });
+        turnManager = new GameTurnManager(player, new ITurnRewindable[] { zombie }, after.Prepend(zombie).ToArray());
         Container.Inject(turnManager);
         turnManager.Initialize();
         Container.Resolve<TurnChangedSignal>().AsObservable.Subscribe(_ => turnChanged = true);
@@ -66,12 +66,34 @@ public class GameTurnManagerTests : EntityIntegrationTest_Base
     [UnityTest]
     public IEnumerator SkipEnemiesTurn_EndsTheTurnAtOnce()
     {
-        yield return BeginEnemiesTurn();
+        var tile = CreateTile(Vector3.right * 3);
+        var guard = Container.InstantiatePrefab(IntegrationTestUtil.GetHumanMeleePrefab(), tile.position, Quaternion.identity, null).GetComponent<HumanMelee>();
+        guard.brainLoop = new HumanBrain(new[] { Loop.Walk() });
+        guard.Stun();
+        yield return BeginEnemiesTurn(guard);
 
         Assert.IsTrue(turnManager.SkipEnemiesTurn());
 
         Assert.IsTrue(turnChanged);
         Assert.AreSame(tiles[1], zombie.GetTile());
+        Assert.AreSame(tile, guard.GetTile(), "a stunned guard still to act stays");
+    }
+
+    [UnityTest]
+    public IEnumerator APathCrossingAGuardsSight_ShowsItsAlertMark()
+    {
+        var path = new[] { CreateTile(Vector3.zero), CreateTile(Vector3.right) };
+        var guard = Container.InstantiatePrefab(IntegrationTestUtil.GetHumanMeleePrefab(), new Vector3(1, 0, 1), Quaternion.Euler(0, 180, 0), null).GetComponent<HumanMelee>();
+        player.position = Vector3.zero;
+        yield return null;
+        turnManager = new GameTurnManager(player, new ITurnRewindable[0], new IEnemy[] { guard });
+        Container.Inject(turnManager);
+        turnManager.Initialize();
+
+        Player_AddWaypoint(path[0]);
+        Player_AddWaypoint(path[1]);
+
+        Assert.IsTrue(guard.GetComponentInChildren<EnemyIcons>().transform.GetChild(0).gameObject.activeSelf);
     }
 }
 
@@ -130,7 +152,7 @@ public class HardcoreCountersTests
 public class TutorialContextTests
 {
     [UnityTest]
-    public IEnumerator TutorialContext_BindingsResolve()
+    public IEnumerator TutorialContext_BindingsResolve_CompletingMarksTheTutorialDone()
     {
         var camera = new GameObject("Camera", typeof(Camera), typeof(CameraController)) { tag = "MainCamera" };
         UnityEngine.Object.Instantiate(IntegrationTestUtil.FindAssets<Player>().Single());
@@ -155,5 +177,8 @@ public class TutorialContextTests
         Assert.IsNotNull(container.Resolve<TutorialController>());
         Assert.IsNotNull(container.Resolve<EndStageTrigger>());
         Assert.AreNotSame(container.Resolve<EnemyIcons>(), container.Resolve<EnemyIcons>());
+
+        container.Resolve<IGameManager>().StageCompleted();
+        Assert.IsTrue(container.Resolve<Inventory>().tutorialGameMechanics, "completing marks the tutorial done");
     }
 }

@@ -21,13 +21,14 @@ using Text = TMPro.TextMeshProUGUI;
 /// </summary>
 public class MenuTests
 {
-    static readonly string[] keys = { Inventory.DefaultPlayerPrefsKey, "clueNotification", LifeProduction.PREFS_KEY, "game volume" };
+    static readonly string[] keys = { Inventory.DefaultPlayerPrefsKey, "clueNotification", LifeProduction.PREFS_KEY, "game volume", "language" };
 
     [SetUp, TearDown]
     public void Clean()
     {
         Host.ResetScene();
         SceneManager.LoadScene(2);
+        LocalizationService.instance.SetCurrentLanguage(LocalizationService.instance.defaultLanguage);
         Array.ForEach(keys, PlayerPrefs.DeleteKey);
         AudioListener.volume = 1;
     }
@@ -143,6 +144,12 @@ public class MenuTests
 
         Assert.AreEqual(days < 0, (bool) DailyRewardMenu.instance);
         Assert.AreEqual(days == 0, Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.name.EndsWith("rewardNotAvailableSound")));
+        if (days < 0)
+        {
+            Press(DailyRewardMenu.instance, "claimButton");
+            Assert.AreEqual(1, Resolve<Inventory>().dailyRewardCount);
+            Assert.IsFalse(Resolve<DailyRewardSystem>().HaveReward());
+        }
     }
 
     [Test]
@@ -269,7 +276,8 @@ public class MenuTests
         pages[1].hardcoreStageDisplays[0].OnPointerClick(null);
         Assert.AreEqual(Note, Get<Text>(SimpleNotificationMenu.instance, "messageText").text);
         tile.OnPointerClick(null);
-        Assert.IsTrue(HardcoreScoreReportMenu.instance);
+        Press(HardcoreScoreReportMenu.instance, "playButton");
+        Assert.AreEqual(35, SceneManager.GetActiveScene().buildIndex);
     }
 
     [TestCase(1)]
@@ -306,6 +314,19 @@ public class MenuTests
     }
 
     [Test]
+    public void LanguagesMenu_MakesALanguageCurrent()
+    {
+        Scene(null, "MainMenu");
+        Press(MainMenu.instance, "settingsButton");
+        Press(SettingsMenu.instance, "languagesButton");
+        Host.Step();
+
+        Get<Transform>(LanguagesMenu.instance, "languagesContainer").GetComponentsInChildren<Button>()[1].Press();
+
+        Assert.AreEqual("Capítulo 1 / Fase 1", MainMenu.instance.currentStageText.text);
+    }
+
+    [Test]
     public void PremiumPackBannerMenu_OpensTheStore()
     {
         Scene(null);
@@ -314,7 +335,12 @@ public class MenuTests
         Press(PremiumPackBannerMenu.instance, "button");
 
         Assert.IsFalse(PremiumPackBannerMenu.instance);
-        Assert.IsTrue(StoreMenu.instance);
+        var log = "";
+        Action<LogType, string> onLog = (type, text) => log += text;
+        Debug.onLog += onLog;
+        Press(StoreMenu.instance, "buyButton");
+        Debug.onLog -= onLog;
+        StringAssert.Contains("premium_pack not purchased", log);
     }
 
     [Test]

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using Interactables;
 using UnityEngine;
@@ -102,7 +101,7 @@ static class GameplayAssets
         animator.applyRootMotion = false;
 
         var entity = go.AddComponent<T>();
-        typeof(Entity).GetField("outlineRenderes", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(entity, new Renderer[0]);
+        GuardAssets.Set(typeof(Entity), entity, "outlineRenderes", new Renderer[0]);
         return entity;
     }
 }

@@ -24,13 +24,12 @@ static class GuardAssets
 
     static GameObject MeleePrefab()
     {
-        var c = Controller("HumanMelee", Common + " onTurn180 onWalk onBrake onBeginRun gotShot onDetectEnemy",
+        var c = Controller("HumanMelee", Common + " onTurn180 onWalk onBrake onBeginRun onDetectEnemy",
             "isRunning inAlert", "detectEnemyDirection");
         var idle = c.defaultState;
         var run = State(c, "Run", 1, "onBeginRun", loops: true);
         run.AddBehaviour<EntityMovementStateMachine>();
         c.AddTransition(run, idle).When("isRunning", false);
-        State(c, "Brake", .3f, "onBrake");
         State(c, "Detected", .5f, "onDetectEnemy", "detected");
         State(c, "DontFound", 1, null);
         State(c, "Walk", .4f, "onWalk", "walk").rootMove = Vector3.forward;
@@ -125,7 +124,7 @@ static class GuardAssets
         return s;
     }
 
-    static void Set(System.Type type, object target, string field, object value)
+    internal static void Set(System.Type type, object target, string field, object value)
     {
         type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
     }

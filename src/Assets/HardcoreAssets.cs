@@ -15,8 +15,7 @@ static class HardcoreAssets
         Host.RegisterAsset("HardcoreContext", () =>
         {
             var context = ScriptableObject.CreateInstance<HardcoreContext>();
-            typeof(HardcoreContext).GetField("iconsPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(context, Resources.Load<EnemyIcons>("Prefabs/EnemyIcons"));
+            GuardAssets.Set(typeof(HardcoreContext), context, "iconsPrefab", Resources.Load<EnemyIcons>("Prefabs/EnemyIcons"));
             return context;
         });
 

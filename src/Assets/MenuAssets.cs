@@ -223,16 +223,14 @@ static class MenuAssets
     }
 
     /// <summary>
-    /// Two store products: the premium pack (infinite lives) and a pack of five lives.
+    /// Two store products: the premium pack and a pack of five lives.
     /// </summary>
     static void Products(Transform parent)
     {
-        var premium = Build<StoreProduct>("premium pack", parent);
-        Set(premium, "productId", "premium_pack");
-        Set(premium, "infiniteLives", true);
-        var lives = Build<StoreProduct>("lives pack", parent);
-        Set(lives, "productId", "lives_5");
-        Set(lives, "lives", 5);
+        foreach (var id in new[] { "premium_pack", "lives_5" })
+        {
+            Set(Build<StoreProduct>(id, parent), "productId", id);
+        }
     }
 
     static GameObject BloodCanvas(GameObject root)

@@ -9,37 +9,21 @@ using Zenject;
 /// </summary>
 public class MenuManager : MonoBehaviour
 {
-    static MenuManager m_instance;
-
     readonly List<Menu> menus = new List<Menu>();
 
     [Inject] DiContainer container;
     [InjectOptional] MenuStateChangedSignal menuStateChanged;
 
-    /// <summary>
-    /// The scene's manager; a scene without one gets one, with no container to inject its menus.
-    /// </summary>
-    public static MenuManager instance => m_instance
-        ? m_instance
-        : m_instance = FindObjectOfType<MenuManager>() ?? new GameObject("MenuManager").AddComponent<MenuManager>();
+    public static MenuManager instance { get; private set; }
 
     void Awake()
     {
-        m_instance = this;
+        instance = this;
     }
 
-    internal T Create<T>() where T : Menu
+    internal void Create<T>() where T : Menu
     {
-        var path = "Prefabs/" + typeof(T).Name;
-        var prefab = Resources.Load<T>(path);
-        if (!prefab)
-        {
-            throw new System.InvalidOperationException($"No menu prefab at \"{path}\"");
-        }
-
-        return container != null
-            ? container.InstantiatePrefab(prefab, Vector3.zero, Quaternion.identity, transform).GetComponent<T>()
-            : Instantiate(prefab, transform);
+        container.InstantiatePrefab(Resources.Load<T>("Prefabs/" + typeof(T).Name), Vector3.zero, Quaternion.identity, transform);
     }
 
     internal void OpenMenu(Menu menu)

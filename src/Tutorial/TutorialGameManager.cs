@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Extensions;
+using Services;
 using Sirenix.Utilities;
 using UniRx;
 using UnityEngine;
@@ -11,15 +12,14 @@ namespace Tutorial
 {
     /// <summary>
     /// Runs the tutorial level: turns, undo and skip as in a hardcore level, with no limits and no
-    /// score. Completing it goes back to the main menu.
+    /// score. Completing it marks the tutorial done and goes back to the main menu.
     /// </summary>
     public class TutorialGameManager : MonoBehaviour, IGameManager
     {
-        const int MAIN_MENU_BUILD_INDEX = 2;
-
         public float secondsBeforeLeaving = 2f;
 
         [Inject] Player player;
+        [Inject] Inventory inventory;
 
         GameTurnManager turnManager;
 
@@ -44,6 +44,7 @@ namespace Tutorial
                 return;
 
             isStageCompleted = true;
+            inventory.tutorialGameMechanics = true;
             Observable.Timer(TimeSpan.FromSeconds(secondsBeforeLeaving))
                 .Subscribe(_ => ContinueToMainMenu())
                 .AddTo(this);
@@ -57,10 +58,10 @@ namespace Tutorial
 
         public bool CanSkipTurn() => turnManager.CanSkipTurn();
 
-        public void QuitToMainMenu() => SceneLoader.LoadScene(MAIN_MENU_BUILD_INDEX);
+        public void QuitToMainMenu() => SceneLoader.LoadScene(QuitToMainMenuService.MAIN_MENU_BUILD_INDEX);
 
         public void Restart() => SceneLoader.LoadScene(SceneManager.GetActiveScene().buildIndex);
 
-        public void ContinueToMainMenu() => SceneLoader.LoadScene(MAIN_MENU_BUILD_INDEX);
+        public void ContinueToMainMenu() => SceneLoader.LoadScene(QuitToMainMenuService.MAIN_MENU_BUILD_INDEX);
     }
 }

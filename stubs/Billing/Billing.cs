@@ -4,14 +4,9 @@ using UnityEngine;
 
 public static class Billing
 {
-    /// <summary>
-    /// What purchases answer; nothing in the game sets it, only a test's own call may.
-    /// </summary>
-    public static bool purchaseAnswer { get; set; }
-
     public static void Purchase(string productId, Action<bool> onPurchased)
     {
-        Debug.Log($"Billing: {productId} {(purchaseAnswer ? "purchased" : "not purchased")}");
-        onPurchased(purchaseAnswer);
+        Debug.Log($"Billing: {productId} not purchased");
+        onPurchased(false);
     }
 }

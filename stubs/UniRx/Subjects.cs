@@ -54,16 +54,7 @@ namespace UniRx
             if (before > 0) countChanged?.OnNext(Count);
         }
 
-        public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false)
-        {
-            var subject = countChanged ??= new Subject<int>();
-            if (!notifyCurrentCount) return subject;
-            return Observable.Create<int>(o =>
-            {
-                o.OnNext(Count);
-                return subject.Subscribe(o);
-            });
-        }
+        public IObservable<int> ObserveCountChanged() => countChanged ??= new Subject<int>();
     }
 
     /// <summary>Subscribes at once; as a nested coroutine it waits a frame at a time until the stream ends.</summary>

@@ -60,7 +60,7 @@ namespace UniRx.Triggers
         void OnDestroy() => update?.OnCompleted();
     }
 
-    /// <summary>Emits when a test or the host's part calls OnBeginDrag on it (found with GetComponents&lt;IBeginDragHandler&gt;()).</summary>
+    /// <summary>Emits when a test or the host's part calls OnBeginDrag on it (found with GetComponent&lt;IBeginDragHandler&gt;()).</summary>
     internal sealed class ObservableBeginDragTrigger : MonoBehaviour, IBeginDragHandler
     {
         internal Subject<PointerEventData> beginDrag;

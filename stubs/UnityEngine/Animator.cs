@@ -41,7 +41,6 @@ namespace UnityEngine
     {
         [SerializeField] private RuntimeAnimatorController m_Controller;
         [SerializeField] private bool m_ApplyRootMotion = true;
-        [SerializeField] private float m_Speed = 1f;
 
         [NonSerialized] private Dictionary<int, double> values;
         [NonSerialized] private Dictionary<AnimatorState, StateMachineBehaviour[]> copies;
@@ -70,12 +69,6 @@ namespace UnityEngine
         {
             get => m_ApplyRootMotion;
             set => m_ApplyRootMotion = value;
-        }
-
-        public float speed
-        {
-            get => m_Speed;
-            set => m_Speed = value;
         }
 
         public AnimatorControllerParameter[] parameters => controller?.parameters ?? new AnimatorControllerParameter[0];
@@ -179,7 +172,7 @@ namespace UnityEngine
                 }
                 Switch(transition.to ?? controller.defaultState, 0);
             }
-            Advance(Time.deltaTime * speed);
+            Advance(Time.deltaTime);
         }
 
         private bool Ensure()

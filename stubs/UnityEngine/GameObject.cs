@@ -143,19 +143,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in components)
-            {
-                if (c is T t)
-                {
-                    list.Add(t);
-                }
-            }
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -192,8 +179,6 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-
         public T GetComponentInParent<T>(bool includeInactive)
         {
             for (Transform t = transform; t != null; t = t.parent)
@@ -208,19 +193,6 @@ namespace UnityEngine
                 }
             }
             return default;
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            var list = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                if (t.gameObject.activeInHierarchy)
-                {
-                    list.AddRange(t.gameObject.GetComponents<T>());
-                }
-            }
-            return list.ToArray();
         }
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine
         static double clock;
         static double unscaledClock;
         static bool inFrame;
-        static bool endOfFrame;
         internal static int building;
 
         public static bool quitRequested { get; internal set; }
@@ -35,7 +34,6 @@ namespace UnityEngine
                 throw new InvalidOperationException("Host.Step called from inside a frame");
             }
             inFrame = true;
-            endOfFrame = false;
             try
             {
                 Time.frameCount++;
@@ -48,8 +46,6 @@ namespace UnityEngine
                 CallAll("Update");
                 RunCoroutines();
                 CallAll("LateUpdate");
-                endOfFrame = true;
-                RunCoroutines();
                 RunTimers();
                 while (pendingDestroy.Count > 0)
                 {
@@ -170,12 +166,12 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) => objects.Add(go);
 
-        internal static IEnumerable<Object> FindAll(Type type)
+        internal static IEnumerable<Object> FindAll(Type type, bool includeInactive = false)
         {
             bool wantObject = type.IsAssignableFrom(typeof(GameObject));
             foreach (GameObject go in objects.ToArray())
             {
-                if (!go.InScene || !go.activeInHierarchy)
+                if (!go.InScene || !(includeInactive || go.activeInHierarchy))
                 {
                     continue;
                 }
@@ -409,10 +405,6 @@ namespace UnityEngine
                     {
                         co.wait = clock + w.seconds;
                     }
-                    else if (y is WaitForEndOfFrame && inFrame && !endOfFrame)
-                    {
-                        co.resumeFrame = Time.frameCount;
-                    }
                     return;
                 }
             }
@@ -454,12 +446,10 @@ namespace UnityEngine
             {
                 case Coroutine other:
                     return other.done;
-                case WaitForEndOfFrame _:
-                    return endOfFrame && Time.frameCount >= co.resumeFrame;
                 case double until:
-                    return !endOfFrame && Time.frameCount >= co.resumeFrame && clock >= until - 1e-5;
+                    return Time.frameCount >= co.resumeFrame && clock >= until - 1e-5;
                 default:
-                    return !endOfFrame && Time.frameCount >= co.resumeFrame;
+                    return Time.frameCount >= co.resumeFrame;
             }
         }
 

@@ -101,9 +101,7 @@ namespace UnityEngine
             ? Activator.CreateInstance(type, true)
             : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null)
             {
@@ -111,7 +109,7 @@ namespace UnityEngine
             }
             JsonSerializer serializer = JsonSerializer.Create(settings);
             var writer = new System.IO.StringWriter();
-            using (var json = new JsonTextWriter(writer) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None, Indentation = 4 })
+            using (var json = new JsonTextWriter(writer))
             {
                 var contract = (JsonObjectContract)serializer.ContractResolver.ResolveContract(obj.GetType());
                 json.WriteStartObject();

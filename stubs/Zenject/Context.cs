@@ -65,10 +65,10 @@ namespace Zenject
             tickables = Container.Start(injectables);
         }
 
-        /// <summary>The active scene's MonoBehaviours, leaving out the ProjectContext's own objects.</summary>
+        /// <summary>The scene's MonoBehaviours, inactive ones too, leaving out the ProjectContext's own objects.</summary>
         internal static IEnumerable<object> SceneBehaviours()
         {
-            return FindObjectsOfType<MonoBehaviour>().Where(b => !b.GetComponentInParent<ProjectContext>()).ToList();
+            return Host.FindAll(typeof(MonoBehaviour), true).Where(b => !((Component)b).gameObject.GetComponentInParent<ProjectContext>(true)).ToList();
         }
 
         void Update()

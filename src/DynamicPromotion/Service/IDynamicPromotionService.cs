@@ -1,6 +1,3 @@
-using System;
-using DynamicPromotion.Parse;
-
 namespace DynamicPromotion.Service
 {
     /// <summary>
@@ -8,9 +5,5 @@ namespace DynamicPromotion.Service
     /// </summary>
     public interface IDynamicPromotionService
     {
-        event Action OnInitialized;
-        bool hasInitialized { get; }
-        bool hasPromotion { get; }
-        IPromoData promotionData { get; }
     }
 }

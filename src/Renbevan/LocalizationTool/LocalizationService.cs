@@ -45,18 +45,11 @@ namespace Renbevan.LocalizationTool
         }
 
         /// <summary>
-        /// The phrase for key in the current language, else in the default one, else the key itself.
+        /// The phrase for key in the current language, else the key itself.
         /// </summary>
         public static string GetString(string key)
         {
-            var service = instance;
-            if (service == null)
-                return key;
-
-            if (service.currentLanguage.TryGet(key, out var value) || service.defaultLanguage.TryGet(key, out value))
-                return value;
-
-            return key;
+            return instance.currentLanguage.TryGet(key, out var value) ? value : key;
         }
     }
 }

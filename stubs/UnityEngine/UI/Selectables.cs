@@ -12,18 +12,6 @@ namespace UnityEngine.UI
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
 
         public Animator animator => GetComponent<Animator>();
-
-        public virtual bool IsInteractable()
-        {
-            foreach (var group in GetComponentsInParent<CanvasGroup>())
-            {
-                if (!group.interactable)
-                {
-                    return false;
-                }
-            }
-            return m_Interactable;
-        }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -43,7 +31,7 @@ namespace UnityEngine.UI
         /// <summary>Stand-in only: a user's press, ignored unless the button is active, enabled and interactable.</summary>
         public void Press()
         {
-            if (IsActive() && IsInteractable())
+            if (IsActive() && interactable)
             {
                 onClick.Invoke();
             }
