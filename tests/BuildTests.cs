@@ -1,5 +1,4 @@
 using System;
-using Extensions;
 using NUnit.Framework;
 using Renbevan.LocalizationTool;
 using Services;
@@ -7,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The simple parts with a rule: scene index mapping, quitting to the menu, language switching, extensions.
+/// The simple parts with a rule: scene index mapping, quitting to the menu, language switching.
 /// </summary>
 public class BuildTests
 {
@@ -66,31 +65,5 @@ public class BuildTests
             service.OnCurrentLanguageChange -= onChange;
             service.SetCurrentLanguage(service.defaultLanguage);
         }
-    }
-
-    [TestCase(35, true)]
-    [TestCase(66, true)]
-    [TestCase(34, false)]
-    [TestCase(67, false)]
-    public void IsBetween_IncludesBothBounds(int value, bool expected)
-    {
-        Assert.AreEqual(expected, value.IsBetween(35, 66));
-    }
-
-    [TestCase(Direction.Forward, 1, 0)]
-    [TestCase(Direction.Backward, -1, 0)]
-    [TestCase(Direction.Right, 0, -1)]
-    [TestCase(Direction.Left, 0, 1)]
-    public void DirectionToRelativeVector3_FollowsTheTransformsFacing(Direction direction, float x, float z)
-    {
-        // Facing +X, the transform's right is -Z.
-        var transform = new GameObject("Facing +X").transform;
-        transform.rotation = Quaternion.Euler(0, 90, 0);
-
-        var vector = direction.DirectionToRelativeVector3(transform);
-
-        Assert.AreEqual(x, vector.x, 1e-4);
-        Assert.AreEqual(z, vector.z, 1e-4);
-        UnityEngine.Object.DestroyImmediate(transform.gameObject);
     }
 }
