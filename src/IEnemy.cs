@@ -16,4 +16,9 @@ public interface IEnemy
     bool SkipTurnAnimation();
 
     void DieByKnife();
+
+    /// <summary>
+    /// Hit by a brick: the next turns are spent doing nothing.
+    /// </summary>
+    void Stun();
 }

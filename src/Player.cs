@@ -47,14 +47,14 @@ public class Player : Entity, IEntity
         }
 
         var camera = Camera.main;
-        // A press on a guard out of reach uses an item on it: the pistol if loaded, else a brick.
+        // A press on an enemy out of reach uses an item on it: the pistol on a guard if loaded, else a brick.
         if (Input.GetMouseButtonDown(0) && camera
             && Physics.Raycast(camera.ScreenPointToRay(Input.mousePosition), out var target, Mathf.Infinity, LayerMask.GetMask("Human"))
-            && target.transform.GetComponent<Human_V2>() is Human_V2 guard && Vector3.Distance(guard.position, position) > 1.5f)
+            && target.transform.GetComponent<IEnemy>() is IEnemy enemy && Vector3.Distance(target.transform.position, position) > 1.5f)
         {
-            if (!Shoot(guard))
+            if (!(enemy is Human_V2 guard && Shoot(guard)))
             {
-                ThrowBrick(guard);
+                ThrowBrick(enemy);
             }
         }
         else if (Input.GetMouseButton(0))
@@ -183,7 +183,7 @@ public class Player : Entity, IEntity
     /// <summary>
     /// Shoots a guard with a pistol bullet; it counts as the player's turn.
     /// </summary>
-    public bool Shoot(Human_V2 target)
+    bool Shoot(Human_V2 target)
     {
         if (isDead || isRunning || target.isDead || inventory == null || !inventory.gotPistol || inventory.bullets <= 0)
         {
@@ -198,9 +198,9 @@ public class Player : Entity, IEntity
     }
 
     /// <summary>
-    /// Throws a brick at a guard, stunning it; it counts as the player's turn.
+    /// Throws a brick at an enemy, stunning it; it counts as the player's turn.
     /// </summary>
-    public bool ThrowBrick(Human_V2 target)
+    bool ThrowBrick(IEnemy target)
     {
         if (isDead || isRunning || target.isDead || brickCount <= 0)
         {
@@ -209,7 +209,7 @@ public class Player : Entity, IEntity
 
         gameManager.SaveTurn();
         brickCount--;
-        LookAt(target.position);
+        LookAt(((IEntity) target).position);
         target.Stun();
         return UseItem();
     }

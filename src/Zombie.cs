@@ -15,12 +15,14 @@ public class Zombie : Entity, IEntity, IEnemy
 {
     const float stepSeconds = .3f;
     const int eatingTurns = 2;
+    const int stunTurns = 3;
 
     [Inject] EntityMoveSignal entityMoveSignal;
 
     Detector detector;
     Animator animator;
     int eatingTurnsLeft;
+    int stunTurnsLeft;
     IEnumerator turn;
     bool skipAnimation;
     bool killedPlayer;
@@ -34,7 +36,7 @@ public class Zombie : Entity, IEntity, IEnemy
 
     public bool isDead { get; private set; }
     public bool isEating => eatingTurnsLeft > 0;
-    public bool isStunned { get; private set; }
+    public bool isStunned => stunTurnsLeft > 0;
     public Vector3 rot => transform.eulerAngles;
 
     void Awake()
@@ -71,7 +73,11 @@ public class Zombie : Entity, IEntity, IEnemy
     IEnumerator TurnRoutine()
     {
         killedPlayer = false;
-        if (isEating)
+        if (isStunned)
+        {
+            stunTurnsLeft--;
+        }
+        else if (isEating)
         {
             if (--eatingTurnsLeft == 0)
             {
@@ -173,6 +179,17 @@ public class Zombie : Entity, IEntity, IEnemy
         return false;
     }
 
+    /// <summary>
+    /// Hit by a brick: it spends its next turns doing nothing.
+    /// </summary>
+    public void Stun()
+    {
+        if (!isDead)
+        {
+            stunTurnsLeft = stunTurns;
+        }
+    }
+
     public void DieByKnife() => Die();
 
     public void DieByFallOnHole() => Die();
@@ -197,6 +214,7 @@ public class Zombie : Entity, IEntity, IEnemy
         hashtable["rotation"] = rotation;
         hashtable["isDead"] = isDead;
         hashtable["eatingTurnsLeft"] = eatingTurnsLeft;
+        hashtable["stunTurnsLeft"] = stunTurnsLeft;
     }
 
     protected override void OnRewindTurn(Hashtable hashtable)
@@ -207,6 +225,7 @@ public class Zombie : Entity, IEntity, IEnemy
         rotation = (Quaternion) hashtable["rotation"];
         isDead = (bool) hashtable["isDead"];
         eatingTurnsLeft = (int) hashtable["eatingTurnsLeft"];
+        stunTurnsLeft = (int) hashtable["stunTurnsLeft"];
         GetComponent<Collider>().enabled = !isDead;
         animator.Rebind();
         animator.SetBool("eating", isEating);

@@ -5,6 +5,7 @@ using System.Reflection;
 using Entities.Human;
 using Interactables;
 using NUnit.Framework;
+using UniRx;
 using UnityEngine;
 using UnityEngine.TestTools;
 using Zenject;
@@ -40,23 +41,27 @@ public class GameplayTests : EntityIntegrationTest_Base
     }
 
     [UnityTest]
-    public IEnumerator PressingAGuardOutOfReach_ThrowsABrick_AndEndsTheTurn()
+    public IEnumerator PressingAnEnemyOutOfReach_ThrowsABrick_ThatStunsIt()
     {
         var camera = Camera.main;
         camera.transform.position = new Vector3(0, 10, -5);
         camera.transform.LookAt(Vector3.forward);
-        var guard = Container.InstantiatePrefab(IntegrationTestUtil.GetHumanMeleePrefab(), tiles[2].position, Quaternion.identity, null).GetComponent<HumanMelee>();
+        // Facing the player two tiles away: a turn would take it next to the player, whom it kills.
+        var zombie = Container.InstantiatePrefab(IntegrationTestUtil.GetZombie(), tiles[2].position, Quaternion.Euler(0, 180, 0), null).GetComponent<Zombie>();
+        zombie.brainLoop = ZombieLoop.Create(ZombieAction.Walk(1));
         typeof(Player).GetProperty("brickCount").SetValue(player, 1);
         var itemUsed = false;
         player.OnItemUsed += () => itemUsed = true;
         yield return null;
 
-        Input.SetMouse(camera.WorldToScreenPoint(guard.position), true);
+        Input.SetMouse(camera.WorldToScreenPoint(zombie.position), true);
         yield return null;
+        yield return zombie.ProcessTurn().ToAwaitableEnumerator();
 
-        Assert.IsTrue(guard.isStunned);
         Assert.IsTrue(itemUsed);
         Assert.AreEqual(0, player.brickCount);
+        Assert.AreSame(tiles[2], zombie.GetTile());
+        Assert.IsFalse(player.isDead);
     }
 
     [UnityTest]
