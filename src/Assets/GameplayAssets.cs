@@ -101,7 +101,7 @@ static class GameplayAssets
         animator.applyRootMotion = false;
 
         var entity = go.AddComponent<T>();
-        GuardAssets.Set(typeof(Entity), entity, "outlineRenderes", new Renderer[0]);
+        SerializedField.Set(entity, "outlineRenderes", new Renderer[0]);
         return entity;
     }
 }

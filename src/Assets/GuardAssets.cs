@@ -1,10 +1,10 @@
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using Entities.Human;
 using Entities.Human.Animation;
 using Entities.Human.SkipTurn;
 using UniRx.Triggers;
 using UnityEngine;
+using static SerializedField;
 
 /// <summary>
 /// The guards' prefabs (HumanMelee, HumanRanged), the EnemyIcons prefab and the guards' animator
@@ -49,11 +49,11 @@ static class GuardAssets
         State(c, "TurnLeftWithShotReaction", .25f, "onTurnLeftWithShotReaction", "turn").rootTurn = -90;
         State(c, "TurnRightWithShotReaction", .25f, "onTurnRightWithShotReaction", "turn").rootTurn = 90;
         var guard = Guard<HumanRanged, HumanRangedAnimation, HumanRangedSkipTurn>("HumanRanged", c);
-        Set(typeof(HumanRanged), guard, "selfHelmetGameObject", Host.CreatePrefab("Helmet", guard.transform));
-        Set(typeof(HumanRanged), guard, "helmetPrefab", Host.CreatePrefab("DroppedHelmet"));
+        Set(guard, "selfHelmetGameObject", Host.CreatePrefab("Helmet", guard.transform));
+        Set(guard, "helmetPrefab", Host.CreatePrefab("DroppedHelmet"));
         var splash = Host.CreatePrefab("ShotSplash", guard.transform);
         splash.SetActive(false);
-        Set(typeof(HumanRanged), guard, "shotSpashGameObject", splash);
+        Set(guard, "shotSpashGameObject", splash);
         return guard.gameObject;
     }
 
@@ -66,7 +66,7 @@ static class GuardAssets
         {
             var child = Host.CreatePrefab(mark, go.transform);
             child.SetActive(false);
-            Set(typeof(EnemyIcons), icons, mark, child);
+            Set(icons, mark, child);
         }
         return go;
     }
@@ -87,7 +87,7 @@ static class GuardAssets
         };
         go.AddComponent<TSkipTurn>();
         var guard = go.AddComponent<TGuard>();
-        Set(typeof(Entity), guard, "outlineRenderes", new Renderer[0]);
+        Set(guard, "outlineRenderes", new Renderer[0]);
         return guard;
     }
 
@@ -122,10 +122,5 @@ static class GuardAssets
         var t = c.AddTransition(null, s).When(trigger);
         if (trigger != "onDie") t.When("isDead", false);
         return s;
-    }
-
-    internal static void Set(System.Type type, object target, string field, object value)
-    {
-        type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
     }
 }

@@ -15,7 +15,7 @@ static class HardcoreAssets
         Host.RegisterAsset("HardcoreContext", () =>
         {
             var context = ScriptableObject.CreateInstance<HardcoreContext>();
-            GuardAssets.Set(typeof(HardcoreContext), context, "iconsPrefab", Resources.Load<EnemyIcons>("Prefabs/EnemyIcons"));
+            SerializedField.Set(context, "iconsPrefab", Resources.Load<EnemyIcons>("Prefabs/EnemyIcons"));
             return context;
         });
 

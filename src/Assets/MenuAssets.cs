@@ -12,6 +12,7 @@ using Renbevan.LocalizationTool;
 using Setups.Stages;
 using TMPro;
 using UnityEngine;
+using static SerializedField;
 using UnityEngine.UI;
 using Zenject;
 using Object = UnityEngine.Object;
@@ -264,15 +265,5 @@ static class MenuAssets
             controller.AddTransition(null, controller.AddState(trigger)).When(trigger);
         }
         go.AddComponent<Animator>().runtimeAnimatorController = controller;
-    }
-
-    static void Set(object target, string field, object value)
-    {
-        var type = target.GetType();
-        while (type.GetField(field, Fields) == null)
-        {
-            type = type.BaseType;
-        }
-        type.GetField(field, Fields).SetValue(target, value);
     }
 }

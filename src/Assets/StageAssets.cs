@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using Setups.Stages;
 using UnityEngine;
@@ -43,7 +42,7 @@ static class StageAssets
         var chapter = Asset<Chapter>($"Chapter {c + 1}");
         chapter.index = c;
         chapter.thumbnailImage = Sprite.Create(chapter.name);
-        typeof(Chapter).GetField("m_title", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(chapter, chapterTitleKeys[c]);
+        SerializedField.Set(chapter, "m_title", chapterTitleKeys[c]);
 
         chapter.stages = Enumerable.Range(0, LEVELS_PER_CHAPTER).Select(l =>
         {
