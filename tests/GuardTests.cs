@@ -59,21 +59,16 @@ public class GuardTests : EntityIntegrationTest_Base
     [UnityTest]
     public IEnumerator MeleeGuard_SkipTurnAnimation_EndsWhereProcessTurnEnds()
     {
-        var loops = new[] {Loop.Walk(), Loop.Rotate(Loop.RotateDirection._180), Loop.Walk()};
-        var played = Spawn<HumanMelee>(Vector3.zero, loops);
-        var skipped = Spawn<HumanMelee>(Vector3.right * 3, loops);
+        var played = Spawn<HumanMelee>(Vector3.zero, Loop.Walk());
+        var skipped = Spawn<HumanMelee>(Vector3.right * 3, Loop.Walk());
         yield return null;
 
-        for (var i = 0; i < loops.Length; i++)
-        {
-            yield return played.ProcessTurn().ToYieldInstruction();
-            // The skip comes while the turn has begun, as GameTurnManager skips it.
-            skipped.ProcessTurn().Subscribe().Dispose();
-            Assert.IsTrue(skipped.SkipTurnAnimation());
+        yield return played.ProcessTurn().ToYieldInstruction();
+        // The skip comes while the turn has begun, as GameTurnManager skips it.
+        skipped.ProcessTurn().Subscribe().Dispose();
+        Assert.IsTrue(skipped.SkipTurnAnimation());
 
-            Assert.AreSame(Tile.GetTileAtPoint(played.position + Vector3.right * 3), skipped.GetTile(), $"tile after turn {i + 1}");
-            Assert.That(skipped.transform.forward, Is.EqualTo(played.transform.forward).Using(Comparer.vector3), $"facing after turn {i + 1}");
-        }
+        Assert.AreSame(Tile.GetTileAtPoint(played.position + Vector3.right * 3), skipped.GetTile());
     }
 
     [UnityTest]

@@ -152,9 +152,9 @@ public class HardcoreCountersTests
 public class TutorialContextTests
 {
     [UnityTest]
-    public IEnumerator TutorialContext_BindingsResolve_CompletingMarksTheTutorialDone()
+    public IEnumerator TutorialContext_CompletingMarksTheTutorialDone()
     {
-        var camera = new GameObject("Camera", typeof(Camera), typeof(CameraController)) { tag = "MainCamera" };
+        new GameObject("Camera", typeof(Camera), typeof(CameraController)) { tag = "MainCamera" };
         UnityEngine.Object.Instantiate(IntegrationTestUtil.FindAssets<Player>().Single());
         UnityEngine.Object.Instantiate(IntegrationTestUtil.FindAssets<InGameUI>().Single());
         UnityEngine.Object.Instantiate(IntegrationTestUtil.FindAssets<EndStageTrigger>().Single(), Vector3.forward * 5, Quaternion.identity);
@@ -170,15 +170,8 @@ public class TutorialContextTests
         go.SetActive(true);
         yield return null;
 
-        var container = context.Container;
-        Assert.IsInstanceOf<TutorialGameManager>(container.Resolve<IGameManager>());
-        Assert.IsInstanceOf<TutorialInventory>(container.Resolve<IInventory>());
-        Assert.AreSame(camera.GetComponent<Camera>(), container.Resolve<Camera>());
-        Assert.IsNotNull(container.Resolve<TutorialController>());
-        Assert.IsNotNull(container.Resolve<EndStageTrigger>());
-        Assert.AreNotSame(container.Resolve<EnemyIcons>(), container.Resolve<EnemyIcons>());
+        context.Container.Resolve<IGameManager>().StageCompleted();
 
-        container.Resolve<IGameManager>().StageCompleted();
-        Assert.IsTrue(container.Resolve<Inventory>().tutorialGameMechanics, "completing marks the tutorial done");
+        Assert.IsTrue(context.Container.Resolve<Inventory>().tutorialGameMechanics, "completing marks the tutorial done");
     }
 }

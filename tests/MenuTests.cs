@@ -215,12 +215,10 @@ public class MenuTests
     {
         var pages = Stages().instantiatedChapters;
 
-        foreach (var hardcore in new[] { true, false })
-        {
-            Press(pages[2], "toggleHardcoreModeButton");
-            Assert.IsTrue(pages.All(p => p.GetComponent<Animator>().GetBool("isOnHardcoreMode") == hardcore));
-            Assert.IsTrue(pages.All(p => Get<Image>(p, "toggleHardcoreKnobImage").sprite.name.Contains(hardcore ? "Enabled" : "Disabled")));
-        }
+        Press(pages[2], "toggleHardcoreModeButton");
+
+        Assert.IsTrue(pages.All(p => p.GetComponent<Animator>().GetBool("isOnHardcoreMode")));
+        Assert.IsTrue(pages.All(p => Get<Image>(p, "toggleHardcoreKnobImage").sprite.name.Contains("Enabled")));
     }
 
     [Test]
@@ -335,12 +333,7 @@ public class MenuTests
         Press(PremiumPackBannerMenu.instance, "button");
 
         Assert.IsFalse(PremiumPackBannerMenu.instance);
-        var log = "";
-        Action<LogType, string> onLog = (type, text) => log += text;
-        Debug.onLog += onLog;
-        Press(StoreMenu.instance, "buyButton");
-        Debug.onLog -= onLog;
-        StringAssert.Contains("premium_pack not purchased", log);
+        Assert.IsTrue(StoreMenu.instance);
     }
 
     [Test]

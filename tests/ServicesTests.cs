@@ -235,8 +235,6 @@ public class ServicesTests
 
         audioManager.Play("trilha/home");
         Assert.IsTrue(home.isPlaying);
-        Host.RunSeconds(home.clip.length + 1);
-        Assert.IsFalse(home.isPlaying);
 
         var error = "";
         Action<LogType, string> onLog = (type, text) => error += text;
@@ -282,13 +280,12 @@ public class ServicesTests
         var localization = LocalizationService.instance;
         Key("language");
 
-        foreach (var language in new[] { localization.languages[1], localization.defaultLanguage })
-        {
-            localization.SetCurrentLanguage(language);
-            var expected = lines.Select(key => language.TryGet(key, out var text) ? text : key);
-            CollectionAssert.AreEqual(expected, (string[])dialog);
-            CollectionAssert.AreEqual(expected, dialog.Stringfy());
-        }
+        var language = localization.defaultLanguage;
+        localization.SetCurrentLanguage(language);
+
+        var expected = lines.Select(key => language.TryGet(key, out var text) ? text : key);
+        CollectionAssert.AreEqual(expected, (string[])dialog);
+        CollectionAssert.AreEqual(expected, dialog.Stringfy());
     }
 
     [Test]

@@ -35,7 +35,9 @@ namespace DynamicPromotion.Cache
 
         private static string GetCachePath(string url)
         {
-            var hash = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(url)));
+            string hash;
+            using (var sha256 = SHA256.Create())
+                hash = BitConverter.ToString(sha256.ComputeHash(Encoding.UTF8.GetBytes(url))).Replace("-", "");
             return Path.Combine(cacheFolder, hash + Path.GetExtension(new Uri(url).AbsolutePath));
         }
 
