@@ -269,7 +269,7 @@ public class MenuTests
         var pages = Stages(Progress).instantiatedChapters;
         var tile = pages[0].hardcoreStageDisplays[0];
 
-        Assert.AreEqual("Level 1|00:30:00|4/10 Turns", string.Join("|", new[] { "levelNumberText", "timerText", "turnsText" }.Select(n => Get<Text>(tile, n).text)));
+        Assert.AreEqual("Level 1|00:30:00|4/8 Turns", string.Join("|", new[] { "levelNumberText", "timerText", "turnsText" }.Select(n => Get<Text>(tile, n).text)));
 
         pages[1].hardcoreStageDisplays[0].OnPointerClick(null);
         Assert.AreEqual(Note, Get<Text>(SimpleNotificationMenu.instance, "messageText").text);
@@ -297,7 +297,7 @@ public class MenuTests
     }
 
     [Test]
-    public void SettingsMenu_SavesTheVolumeSwitch_AndShowsTheBuildInfo()
+    public void SettingsMenu_SavesTheVolumeSwitch_ShowsTheBuildInfo_AndOpensTheLinks()
     {
         Scene(null, "MainMenu");
         Press(MainMenu.instance, "settingsButton");
@@ -309,6 +309,15 @@ public class MenuTests
         Get<Slider>(menu, "soundOnOffSlider").value = 0;
         Assert.AreEqual(0, PlayerPrefs.GetInt("game volume", 1));
         Assert.AreEqual(0, AudioListener.volume);
+
+        var opened = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(opened);
+        Press(menu, "helpSupportButton");
+        Press(menu, "privacyTermsButton");
+        Console.SetOut(console);
+        StringAssert.Contains("OpenURL: https://example.com/support", opened.ToString());
+        StringAssert.Contains("OpenURL: https://example.com/privacy", opened.ToString());
     }
 
     [Test]
@@ -362,6 +371,19 @@ public class MenuTests
 
         Resolve<Inventory>().life = 0;
         Assert.IsFalse(load.interactable);
+    }
+
+    [Test]
+    public void MainMenuScene_ShowsOneBackgroundAtATime()
+    {
+        Scene(null, "MainMenuScene");
+        var backgrounds = Object.FindObjectOfType<MainMenuScene>().GetComponentsInChildren<Image>().Where(i => i.name.StartsWith("background")).ToArray();
+        Assert.AreEqual(new[] { 1f, 0, 0 }, backgrounds.Select(b => b.color.a));
+
+        Host.RunSeconds(10.5f);
+
+        Assert.AreEqual(1, backgrounds.Count(b => b.color.a == 1));
+        Assert.AreEqual(2, backgrounds.Count(b => b.color.a == 0));
     }
 
     [Test]

@@ -211,11 +211,17 @@ public class ServicesTests
             File.WriteAllText(file, remoteConfig == "empty" ? "{\"promotion\": \"\"}" :
                 $"{{\"promotion\": {{\"outsideBannerImage\": \"{banners}out.png\", \"insideBannerImage\": \"{banners}in.png\", \"productID\": \"pack\", \"items\": {{\"coins\": 100}}}}}}");
         Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", file);
+        var faulted = false;
+        Action<LogType, string> onLog = (type, text) => faulted |= type == LogType.Error;
+        Debug.onLog += onLog;
 
         var service = new DynamicPromotionService(new DynamicPromotionServerSetup());
 
-        Assert.IsTrue(StepUntil(() => service.hasInitialized));
+        Assert.IsTrue(StepUntil(() => service.hasInitialized && (faulted || remoteConfig != "missing")));
+        Debug.onLog -= onLog;
+        Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", null);
         File.Delete(file);
+        Assert.AreEqual(remoteConfig == "missing", faulted, "only a missing file faults the fetch");
         Assert.AreEqual(remoteConfig == "promotion", service.hasPromotion);
         if (remoteConfig != "promotion")
             return;

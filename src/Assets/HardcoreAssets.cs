@@ -4,8 +4,8 @@ using HardcoreMode.Internal;
 using UnityEngine;
 
 /// <summary>
-/// The hardcore level's assets: the HardcoreContext installer (with the EnemyIcons prefab) and the first
-/// hardcore level's challenge limits.
+/// The hardcore level's assets: the HardcoreContext installer (with the EnemyIcons prefab) and each hardcore
+/// stage's challenge limits ("HardcoreChallenge C-L", which AllStages' hardcore stages point at).
 /// </summary>
 static class HardcoreAssets
 {
@@ -19,13 +19,23 @@ static class HardcoreAssets
             return context;
         });
 
-        Host.RegisterAsset("HardcoreChallenge 1-1", () =>
+        for (int c = 1; c <= SceneBuildIndexUtil.CHAPTER_COUNT; c++)
         {
-            var data = ScriptableObject.CreateInstance<HardcoreChallengeData>();
-            data.name = "HardcoreChallenge 1-1";
-            data.maxTurns = 8;
-            data.maxTimeInSeconds = 60;
-            return data;
-        });
+            for (int l = 1; l <= SceneBuildIndexUtil.LEVELS_PER_CHAPTER; l++)
+            {
+                var name = $"HardcoreChallenge {c}-{l}";
+                Host.RegisterAsset(name, () =>
+                {
+                    var data = ScriptableObject.CreateInstance<HardcoreChallengeData>();
+                    data.name = name;
+                    if (name == "HardcoreChallenge 1-1")
+                    {
+                        data.maxTurns = 8;
+                        data.maxTimeInSeconds = 60;
+                    }
+                    return data;
+                });
+            }
+        }
     }
 }

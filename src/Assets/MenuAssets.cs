@@ -86,7 +86,12 @@ static class MenuAssets
         Prefab<StageDisplay>(display => Set(display, "skulls", Nodes("skull", 3, display.transform)));
         Prefab<HardcoreStageDisplay>();
         Prefab<StageReportMenu>(menu => Set(menu, "skulls", Nodes("skull", 3, menu.transform)));
-        Prefab<SettingsMenu>(menu => menu.transform.Find("soundOnOffSlider").GetComponent<Slider>().wholeNumbers = true);
+        Prefab<SettingsMenu>(menu =>
+        {
+            menu.transform.Find("soundOnOffSlider").GetComponent<Slider>().wholeNumbers = true;
+            Set(menu, "supportLinkText", "https://example.com/support");
+            Set(menu, "privacyLinkText", "https://example.com/privacy");
+        });
         Prefab<PremiumPackBannerMenu>();
         Prefab<ShowImageMenu>();
         Prefab<HardcoreLevelCompletedMenu>(menu =>
@@ -135,7 +140,12 @@ static class MenuAssets
             }).ToArray();
             Set(scene, "scenesAvailableButtons", buttons.ToArray());
             Set(scene, "stagesList", pages);
-            Set(scene, "backgrounds", Nodes("background", 3, scene.transform, typeof(Image)));
+            var backgrounds = Nodes("background", 3, scene.transform, typeof(Image));
+            foreach (var background in backgrounds.Skip(1))
+            {
+                background.GetComponent<Image>().color = new Color(1, 1, 1, 0);
+            }
+            Set(scene, "backgrounds", backgrounds);
         });
         Prefab<Ending>(ending =>
         {

@@ -58,7 +58,7 @@ static class StageAssets
         {
             var stage = Asset<HardcoreStage>($"Hardcore {c + 1}-{l + 1}");
             stage.buildIndex = FIRST_HARDCORE_INDEX + c * LEVELS_PER_CHAPTER + l;
-            stage.challengeData = Asset<HardcoreChallengeData>(stage.name);
+            stage.challengeData = Resources.Load<HardcoreChallengeData>($"HardcoreChallenge {c + 1}-{l + 1}");
             return stage;
         }).ToArray();
 

@@ -1,4 +1,5 @@
-// Stand-in for Firebase's Firebase.RemoteConfig (see README): replaces the server with a JSON object file named by FIREBASE_REMOTE_CONFIG_FILE.
+// Stand-in for Firebase's Firebase.RemoteConfig (see README): replaces the server with a JSON object file named by FIREBASE_REMOTE_CONFIG_FILE;
+// with the setting unset it answers as a project with no values set.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,12 +30,16 @@ namespace Firebase.RemoteConfig
         static Dictionary<string, string> fetched;
         static Dictionary<string, string> active = new Dictionary<string, string>();
 
-        /// <summary>Reads the file off the main thread; string values are kept as they are, any other JSON value as its JSON text.</summary>
+        /// <summary>Reads the file off the main thread; string values are kept as they are, any other JSON value as its JSON text.
+        /// A missing or unreadable file faults the fetch.</summary>
         public static Task FetchAsync(TimeSpan cacheExpiration) => Task.Run(() =>
         {
             var path = Environment.GetEnvironmentVariable(FileVariable);
             if (string.IsNullOrEmpty(path))
-                throw new InvalidOperationException(FileVariable + " is not set");
+            {
+                fetched = new Dictionary<string, string>();
+                return;
+            }
             fetched = JObject.Parse(File.ReadAllText(path)).Properties().ToDictionary(
                 p => p.Name,
                 p => p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Formatting.None));
