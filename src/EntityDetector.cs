@@ -6,7 +6,8 @@ using UnityEngine;
 using Zenject;
 
 /// <summary>
-/// An area (its BoxCollider) that tells when entities move into or out of it.
+/// An area (its BoxCollider) that tells when entities move into or out of it. Like a trigger collider, it
+/// checks each frame the entities it has seen move, so it also notices one put back by an undo.
 /// </summary>
 [RequireComponent(typeof(BoxCollider))]
 public class EntityDetector : MonoBehaviour
@@ -14,13 +15,26 @@ public class EntityDetector : MonoBehaviour
     [Inject] EntityMoveSignal entityMoveSignal;
 
     readonly HashSet<IEntity> inside = new HashSet<IEntity>();
+    readonly HashSet<IEntity> watched = new HashSet<IEntity>();
 
     public event Action<IEntity> OnEntityEnter;
     public event Action<IEntity> OnEntityExit;
 
     void Start()
     {
-        entityMoveSignal.AsObservable.Subscribe(Check).AddTo(this);
+        entityMoveSignal.AsObservable.Subscribe(entity =>
+        {
+            watched.Add(entity);
+            Check(entity);
+        }).AddTo(this);
+    }
+
+    void Update()
+    {
+        foreach (var entity in watched)
+        {
+            Check(entity);
+        }
     }
 
     public bool Contains(IEntity entity)

@@ -16,7 +16,7 @@ using Zenject;
 public class SceneScriptsTests : EntityIntegrationTest_Base
 {
     [UnityTest]
-    public IEnumerator ToggleInteriorV2_ShowsTheInteriorWhileThePlayerIsInside()
+    public IEnumerator ToggleInteriorV2_ShowsTheInteriorWhileThePlayerIsInside_AfterAnUndoToo()
     {
         var house = new GameObject("House");
         house.SetActive(false);
@@ -35,10 +35,15 @@ public class SceneScriptsTests : EntityIntegrationTest_Base
         player.position = Vector3.zero;
         moved.Fire(player);
         Assert.AreEqual(1, renderer.material.GetFloat("_Transparency"));
+        player.SaveTurnData();
 
         player.position = Vector3.forward * 3;
         moved.Fire(player);
         Assert.AreEqual(0, renderer.material.GetFloat("_Transparency"));
+
+        player.UndoLastTurn();
+        yield return null;
+        Assert.AreEqual(1, renderer.material.GetFloat("_Transparency"), "shown again when an undo puts the player back inside");
     }
 
     [Test]
