@@ -167,4 +167,26 @@ public class HardcoreLevelTests
         menu.continueButton.onClick.Invoke();
         Assert.AreEqual(QuitReason.Continue, quit.lastQuitReason);
     }
+
+    [UnityTest]
+    public IEnumerator CompletedMenu_ItsOpeningPlaysEachSoundThroughItsSource()
+    {
+        Level(3);
+        var log = "";
+        Action<LogType, string> onLog = (type, text) => log += text;
+        Debug.onLog += onLog;
+        yield return Walk(0, 1, 2);
+        yield return null;
+        var source = (AudioSource)typeof(HardcoreLevelCompletedMenu).GetField("source", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(HardcoreLevelCompletedMenu.instance);
+
+        foreach (var sound in new[] { "open", "turns", "time" })
+        {
+            yield return new WaitForSeconds(0.25f);
+            Assert.IsTrue(source.isPlaying, sound);
+            yield return new WaitForSeconds(0.25f);
+        }
+        Debug.onLog -= onLog;
+        StringAssert.DoesNotContain("não foi encontrado", log);
+    }
 }

@@ -96,7 +96,15 @@ static class MenuAssets
         Prefab<ShowImageMenu>();
         Prefab<HardcoreLevelCompletedMenu>(menu =>
         {
-            Set(menu, "audios", new Audio[0]);
+            // The opening animation plays a sound as each line shows; then it rests.
+            var sounds = new[] { "open", "turns", "time" };
+            var controller = new AnimatorController(menu.name);
+            var opening = controller.AddState("Open", 1.5f);
+            opening.next = controller.AddState("Idle");
+            opening.next.next = opening.next;
+            opening.events.AddRange(sounds.Select((sound, i) => new AnimationEvent { time = i * 0.5f, functionName = "PlaySound", stringParameter = sound }));
+            menu.gameObject.AddComponent<Animator>().runtimeAnimatorController = controller;
+            Set(menu, "audios", sounds.Select(Sound).ToArray());
             Set(menu, "turnsLocalizedString", new LocalizedString("Generic/turns"));
             Set(menu, "timeLocalizedString", new LocalizedString("Generic/time"));
         });

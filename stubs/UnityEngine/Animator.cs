@@ -1,7 +1,9 @@
-// Stand-in for Unity's UnityEngine.Animator (see README): runs an AnimatorController description on the virtual clock (parameters, transitions, state machine behaviours, root motion).
+// Stand-in for Unity's UnityEngine.Animator (see README): runs an AnimatorController description on the virtual clock (parameters, transitions, state machine behaviours,
+// animation events, root motion).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -252,7 +254,9 @@ namespace UnityEngine
         private void Advance(float deltaTime)
         {
             var current = state;
+            var stateTime = time - cycle * current.length;
             time += deltaTime;
+            FireEvents(current, stateTime, stateTime + deltaTime);
             var progress = Mathf.Min(normalizedTime - cycle, 1);
             MoveRoot(progress);
             var info = Info();
@@ -273,6 +277,19 @@ namespace UnityEngine
             else
             {
                 Switch(next, 0);
+            }
+        }
+
+        /// <summary>Calls each event the state passes on the components of this GameObject, private methods too, as SendMessage does.</summary>
+        private void FireEvents(AnimatorState current, double from, double to)
+        {
+            foreach (var e in current.events.Where(e => e.time >= from && e.time < to))
+            {
+                foreach (var component in gameObject.components.ToArray())
+                {
+                    var method = component.GetType().GetMethod(e.functionName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    method?.Invoke(component, method.GetParameters().Length == 1 ? new object[] { e.stringParameter } : null);
+                }
             }
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEditor.Animations.AnimatorController (see README): a plain description of states, parameters and transitions, run by the Animator stand-in.
+// Stand-in for Unity's UnityEditor.Animations.AnimatorController (see README): a plain description of states, parameters, transitions and
+// animation events, run by the Animator stand-in.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -54,6 +55,7 @@ namespace UnityEngine
         public float rootTurn;
         public AnimatorState next;
         public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        public List<AnimationEvent> events = new List<AnimationEvent>();
 
         public T AddBehaviour<T>() where T : StateMachineBehaviour
         {
@@ -61,6 +63,14 @@ namespace UnityEngine
             behaviours.Add(behaviour);
             return behaviour;
         }
+    }
+
+    /// <summary>An animation event: at time seconds into its state, the named method is called with stringParameter.</summary>
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public string stringParameter;
     }
 
     /// <summary>A transition fires when all its conditions hold; one with none fires when its state has finished.</summary>
