@@ -11,18 +11,17 @@ namespace UnityEngine
     {
         static Dictionary<string, JToken> values;
 
-        static string FilePath
+        /// <summary>$UNITY_PLAYERPREFS_DIR, or a temp folder; the cloud key/value store stand-in keeps its file here too.</summary>
+        internal static string Folder
         {
             get
             {
                 string dir = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS_DIR");
-                if (string.IsNullOrEmpty(dir))
-                {
-                    dir = Path.Combine(Path.GetTempPath(), "unity-playerprefs");
-                }
-                return Path.Combine(dir, "playerprefs.json");
+                return string.IsNullOrEmpty(dir) ? Path.Combine(Path.GetTempPath(), "unity-playerprefs") : dir;
             }
         }
+
+        static string FilePath => Path.Combine(Folder, "playerprefs.json");
 
         static Dictionary<string, JToken> Values
         {

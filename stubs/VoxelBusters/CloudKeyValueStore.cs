@@ -19,16 +19,7 @@ namespace VoxelBusters.NativePlugins
 
         public static bool IsInitialised { get; private set; }
 
-        static string FilePath
-        {
-            get
-            {
-                var dir = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS_DIR");
-                if (string.IsNullOrEmpty(dir))
-                    dir = Path.Combine(Path.GetTempPath(), "unity-playerprefs");
-                return Path.Combine(dir, "cloud-key-value-store.json");
-            }
-        }
+        static string FilePath => Path.Combine(UnityEngine.PlayerPrefs.Folder, "cloud-key-value-store.json");
 
         /// <summary>Loads the file (none yet is an empty store) and raises KeyValueStoreDidInitialiseEvent.</summary>
         public static void Initialise()
