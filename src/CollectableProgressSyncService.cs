@@ -78,11 +78,12 @@ public class CollectableProgressSyncService
 
             if (list != null)
             {
-                // Only a List<string> replaces the local list wholesale; any other list type
-                // leaves local progress unchanged.
+                // Only a List<string> is merged into the local list, so keys found on this device
+                // and not yet in the cloud are kept; any other list type leaves local progress
+                // unchanged.
                 if (list as List<string> != null)
                 {
-                    collectableProgress.keyList = list as List<string>;
+                    collectableProgress.keyList = collectableProgress.keyList.Union(list as List<string>).ToList();
                 }
             }
         }

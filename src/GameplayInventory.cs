@@ -101,12 +101,12 @@ public class GameplayInventory : IInventory, IDisposable
 
     public void SpendBullet(int amount)
     {
-        // One bullet goes per call whatever the amount, taken from temporary stock before saved
-        // stock.
-        if (temporaryInventory.bullets > 0)
-            temporaryInventory.bullets--;
-        else
-            inventory.bullets--;
+        // Each bullet is taken from temporary stock before saved stock.
+        for (var i = 0; i < amount; i++)
+            if (temporaryInventory.bullets > 0)
+                temporaryInventory.bullets--;
+            else
+                inventory.bullets--;
     }
 
     public IObservable<int> LifeAsObservable() => inventory.LifeAsObservable();

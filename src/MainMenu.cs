@@ -100,8 +100,10 @@ public class MainMenu : Menu<MainMenu> {
 		}
 
 		// Reached only when every stage is completed; the label then shows the last chapter with a
-		// fixed stage 8, and currentStage and currentChapter stay at zero.
+		// fixed stage 8, stored as above for the language-change handler.
 		Chapter chapter = allStages.chapters.Last();
+		currentChapter = chapter.index + 1;
+		currentStage = 8;
 		currentStageText.text = $"{chaptString} {chapter.index + 1} / {levelString} {8}";
 		currentStageImage.sprite = chapter.thumbnailImage;
 	}

@@ -39,9 +39,8 @@ public class ToggleInteriorV2 : MonoBehaviour
 
     private void Check()
     {
-        // Null detectors are skipped when subscribing but not here, so a null slot in the array
-        // throws on the first enter or exit.
-        Set(detectors.Any(detector => detector.Contains(player)) ? 1 : 0);
+        // Null detectors are skipped here as when subscribing.
+        Set(detectors.Any(detector => detector != null && detector.Contains(player)) ? 1 : 0);
     }
 
     private void Set(float quack)

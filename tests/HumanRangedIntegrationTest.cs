@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using Entities.Human;
 using NUnit.Framework;
 using UniRx;
@@ -32,8 +33,8 @@ public class HumanRangedIntegrationTest : ZenjectIntegrationTestFixture
 
     private void CommonInstall()
     {
-        // Bound from a null prefab; tests pass only while HumanRanged never resolves EnemyIcons.
-        EnemyIcons enemyIcons = null;
+        // Bound from the project's icons prefab, as the entity tests' base binds it.
+        EnemyIcons enemyIcons = IntegrationTestUtil.FindAssets<EnemyIcons>().Single();
         PreInstall();
         Container.DeclareSignal<EntityMoveSignal>();
         Container.Bind<EnemyIcons>().FromComponentInNewPrefab(enemyIcons).AsSingle();

@@ -110,7 +110,7 @@ public class HardcoreCountersTests
         var go = new GameObject("SceneContext");
         go.SetActive(false);
         context = go.AddComponent<SceneContext>();
-        context.ScriptableObjectInstallers.Add(ScriptableObject.CreateInstance<HardcoreContext>());
+        context.ScriptableObjectInstallers.Add(Resources.Load<HardcoreContext>("HardcoreContext"));
         go.SetActive(true);
     }
 

@@ -9,6 +9,7 @@ using NUnit.Framework;
 using Renbevan.LocalizationTool;
 using Setups.Stages;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Zenject;
@@ -318,6 +319,14 @@ public class MenuTests
         Console.SetOut(console);
         StringAssert.Contains("OpenURL: https://example.com/support", opened.ToString());
         StringAssert.Contains("OpenURL: https://example.com/privacy", opened.ToString());
+
+        // A drag while the credits scroll by themselves ends the auto-scroll.
+        var credits = Get<ScrollRect>(menu, "creditsScrollRect");
+        Host.RunSeconds(3);
+        credits.GetComponent<IBeginDragHandler>().OnBeginDrag(null);
+        credits.verticalNormalizedPosition = 0.5f;
+        Host.RunSeconds(60);
+        Assert.AreEqual(0.5f, credits.verticalNormalizedPosition, 1e-4);
     }
 
     [Test]

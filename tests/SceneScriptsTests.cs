@@ -24,7 +24,7 @@ public class SceneScriptsTests : EntityIntegrationTest_Base
         var renderer = house.AddComponent<Renderer>();
         renderer.material = new Material("interior");
         var toggle = house.AddComponent<ToggleInteriorV2>();
-        typeof(ToggleInteriorV2).GetField("detectors", Flags).SetValue(toggle, new[] { detector });
+        typeof(ToggleInteriorV2).GetField("detectors", Flags).SetValue(toggle, new[] { detector, null });
         typeof(ToggleInteriorV2).GetField("xRayRenderers", Flags).SetValue(toggle, new[] { renderer });
         Container.Inject(detector);
         Container.Inject(toggle);

@@ -118,7 +118,7 @@ public class ServicesTests
         Assert.AreEqual(42.5, merged.time.TotalSeconds, 0.001);
         Assert.IsTrue(merged.gotTimeBonus);
         Assert.AreEqual("01:05:34", HardcoreStringFormatter.TimeToString(TimeSpan.FromMilliseconds(65345)));
-        Assert.AreEqual("-00:02:07", HardcoreStringFormatter.TimeToString(TimeSpan.FromMilliseconds(-2007)));
+        Assert.AreEqual("-00:02:05", HardcoreStringFormatter.TimeToString(TimeSpan.FromMilliseconds(-2050)));
         Assert.AreEqual("3/10 Turns", HardcoreStringFormatter.TurnCounterToString(3, 10));
     }
 
@@ -184,12 +184,13 @@ public class ServicesTests
         progress.StoreKey("bone");
         CollectionAssert.AreEqual(new[] { "knife", "bone" }, cloud.GetList(Collectables));
 
+        // Another device's list lacks what was found here: the two are merged, nothing is lost.
         CloudKeyValueStore.SimulateExternalChange(Collectables, new List<string> { "radio" });
-        CollectionAssert.AreEqual(new[] { "radio" }, progress.keyList);
+        CollectionAssert.AreEqual(new[] { "knife", "bone", "radio" }, progress.keyList);
         cloud.SetList(Collectables, new List<string>());
     }
 
-    [TestCase("promotion"), TestCase("empty"), TestCase("missing")]
+    [TestCase("promotion"), TestCase("empty"), TestCase("malformed"), TestCase("missing")]
     public void DynamicPromotion_InitializesFromRemoteConfig(string remoteConfig)
     {
         var banners = $"http://127.0.0.1:{TestSetup.FreePort()}/{Guid.NewGuid()}/";
@@ -208,7 +209,7 @@ public class ServicesTests
         });
         var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
         if (remoteConfig != "missing")
-            File.WriteAllText(file, remoteConfig == "empty" ? "{\"promotion\": \"\"}" :
+            File.WriteAllText(file, remoteConfig == "empty" ? "{\"promotion\": \"\"}" : remoteConfig == "malformed" ? "{\"promotion\": \"{coins\"}" :
                 $"{{\"promotion\": {{\"outsideBannerImage\": \"{banners}out.png\", \"insideBannerImage\": \"{banners}in.png\", \"productID\": \"pack\", \"items\": {{\"coins\": 100}}}}}}");
         Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", file);
         var faulted = false;

@@ -19,9 +19,9 @@ namespace HardcoreMode
                 stringBuilder.Append('-');
             }
 
-            // Only the first two digits of the milliseconds are kept, e.g. 345 ms becomes "34" and
-            // 7 ms becomes "07".
-            var miliseconds = Mathf.Abs(time.Milliseconds).ToString("00");
+            // The milliseconds are shown as hundredths, e.g. 345 ms becomes "34" and 50 ms
+            // becomes "05".
+            var miliseconds = (Mathf.Abs(time.Milliseconds) / 10).ToString("00");
             if (miliseconds.Length > 2)
             {
                 miliseconds = miliseconds.Remove(2);

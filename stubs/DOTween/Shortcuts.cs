@@ -1,4 +1,4 @@
-// Stand-in for DOTween's DG.Tweening shortcuts (see README): DORotate, DOLookAt, DOFade, DOVerticalNormalizedPos.
+// Stand-in for DOTween's DG.Tweening shortcuts (see README): DORotate, DOLookAt, DOFade, DOVerticalNormalizedPos, DOKill.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -21,6 +21,9 @@ namespace DG.Tweening
                     euler.y = MathF.Atan2(dir.x, dir.z) * 180f / MathF.PI;
                 return euler;
             }, duration);
+
+        /// <summary>Kills the tweens that run on the target.</summary>
+        public static int DOKill(this Component target) => TweenRunner.Kill(target);
 
         public static Tweener DOFade(this AudioSource target, float endValue, float duration) =>
             Float(target, () => target.volume, v => target.volume = v, endValue, duration);

@@ -57,7 +57,7 @@ namespace DG.Tweening
     /// <summary>A tweener whose start (and end) are read when it starts, after its delay.</summary>
     sealed class ValueTweener : Tweener
     {
-        readonly UnityEngine.Object target;
+        internal readonly UnityEngine.Object target;
         readonly float duration;
         readonly Func<(Action<float> apply, float distance)> startup;
         Action<float> apply;
@@ -183,6 +183,10 @@ namespace DG.Tweening
             instance.tweens.Add(tween);
             return tween;
         }
+
+        /// <summary>Ends the running tweens of the target, as if complete for WaitForCompletion; returns how many.</summary>
+        internal static int Kill(UnityEngine.Object target) =>
+            instance == null ? 0 : instance.tweens.RemoveAll(t => t is ValueTweener v && v.target == target && (t.done = true));
 
         void Update()
         {

@@ -12,11 +12,15 @@ namespace UniRx
 {
     public static class Observable
     {
-        public static IObservable<Unit> FromEvent(Action<Action> addHandler, Action<Action> removeHandler)
+        public static IObservable<Unit> FromEvent(Action<Action> addHandler, Action<Action> removeHandler) =>
+            FromEvent<Action>(h => h, addHandler, removeHandler);
+
+        /// <summary>An event of any delegate type, converted from an Action that emits Unit.</summary>
+        public static IObservable<Unit> FromEvent<TDelegate>(Func<Action, TDelegate> conversion, Action<TDelegate> addHandler, Action<TDelegate> removeHandler)
         {
             return Create<Unit>(o =>
             {
-                Action handler = () => o.OnNext(Unit.Default);
+                var handler = conversion(() => o.OnNext(Unit.Default));
                 addHandler(handler);
                 return RxDisposable.Create(() => removeHandler(handler));
             });

@@ -56,6 +56,8 @@ namespace Zenject
 
         public ScopeConcreteIdArgConditionCopyNonLazyBinder FromComponentInNewPrefab(Object prefab)
         {
+            if (prefab == null)
+                throw new ZenjectException($"A null prefab was given to bind '{binding.concrete}'.");
             var type = binding.concrete;
             return From(c => c.InstantiatePrefab(prefab).GetComponentsInChildren<Component>(true).FirstOrDefault(type.IsInstanceOfType)
                 ?? throw new ZenjectException($"The prefab '{prefab}' has no component of type '{type}'."));

@@ -681,7 +681,7 @@ namespace Entities.Human
 
         public IObservable<Unit> OnAttackPlayerAsObservable()
         {
-            return Observable.FromEvent(e => OnDetectPlayer += e, e => OnDetectPlayer -= e);
+            return Observable.FromEvent<AttackPlayerDelegate>(h => (player, direction) => h(), e => OnAttackPlayer += e, e => OnAttackPlayer -= e);
         }
 
         #endregion

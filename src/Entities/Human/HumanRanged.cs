@@ -312,6 +312,7 @@ namespace Entities.Human {
                 if (loop.loopType == Loop.Type.Walk) {
                     Debug.LogError("HumanoRanged não pode andar");
                 }
+                skipTurn.prevTurnData = nextTurn;
                 yield break;
             }
 
@@ -393,6 +394,7 @@ namespace Entities.Human {
         public override void DieByKnife() {
             base.DieByKnife();
             anim.DieShot(FallDirection.Forward);
+            OnDie?.Invoke(DeathType.Knife);
         }
 
         public override void DieByZombie(global::Zombie zombie) {
@@ -408,6 +410,7 @@ namespace Entities.Human {
         protected override void OnStoreTurnData(Hashtable hashtable) {
             base.OnStoreTurnData(hashtable);
             hashtable["helmetEnabled"] = selfHelmetGameObject.activeSelf;
+            hashtable["gotShotLastTurn"] = gotShotLastTurn;
             // Animator state is stored so a rewind can restore the pose mid-animation.
             SaveTurnUtility.SaveAnimationData(hashtable, animator);
         }
@@ -415,6 +418,7 @@ namespace Entities.Human {
         protected override void OnRewindTurn(Hashtable hashtable) {
             base.OnRewindTurn(hashtable);
             selfHelmetGameObject.SetActive((bool)hashtable["helmetEnabled"]);
+            gotShotLastTurn = (bool)hashtable["gotShotLastTurn"];
             // Rewinding to a turn where the helmet was still worn removes the helmet dropped since
             // then.
             if (selfHelmetGameObject.activeSelf && dropedHelmet != null) {

@@ -53,10 +53,13 @@ namespace Menus.MainMenu
             // after wrapping.
             this.initialScrollPosition = this.creditsScrollRect.verticalNormalizedPosition;
             this.autoScrollCoroutine = StartCoroutine(this.AutoScrollRoutine());
-            // Only the first drag counts; from then on the user's scroll is clamped each frame.
+            // Only the first drag counts: it ends the auto-scroll, and from then on the user's
+            // scroll is clamped each frame.
             this.creditsScrollRect.OnBeginDragAsObservable().Take(1).Subscribe(_ =>
             {
                 this.playerOnControll = true;
+                StopCoroutine(this.autoScrollCoroutine);
+                this.creditsScrollRect.DOKill();
             });
         }
 

@@ -61,7 +61,16 @@ namespace DynamicPromotion.Service.Implementation
 
             if (!string.IsNullOrEmpty(json))
             {
-                PromoData obj = ParsePromotionJson(json);
+                PromoData obj = null;
+                try
+                {
+                    obj = ParsePromotionJson(json);
+                }
+                catch (JsonException e)
+                {
+                    // A malformed value counts as no promotion, so the service still initializes.
+                    Debug.LogException(e);
+                }
 
                 ProcessPromotion(obj);
             }
@@ -102,8 +111,8 @@ namespace DynamicPromotion.Service.Implementation
         }
 
         /// <summary>
-        /// Returns null for empty input; malformed JSON throws from the deserializer and is not
-        /// caught here.
+        /// Returns null for empty input; malformed JSON throws from the deserializer, and
+        /// OnFetchSucess catches it.
         /// </summary>
         public PromoData ParsePromotionJson(string json)
         {

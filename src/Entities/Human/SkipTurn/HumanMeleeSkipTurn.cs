@@ -70,7 +70,9 @@ namespace Entities.Human.SkipTurn {
             }
             //Caso o Player não estiver na frente, procurar por ele no caminho
             else if (TryFindPlayerOnTheWay(prevTurnData.position, human.playerLastDetectedPoint, out foundPoint, out playerInstance, out foundYAngle)) {
-                if (!WillBeInteruptedOnTheWay(human.position, human.playerLastDetectedPoint, ref data)) {
+                // Only the path up to where the player is found counts; what lies beyond is never
+                // reached.
+                if (!WillBeInteruptedOnTheWay(human.position, foundPoint, ref data)) {
                     data.playerInstance = playerInstance;
                     data.shouldKillPlayer = true;
                     data.playerHasDetected = true;
@@ -118,7 +120,7 @@ namespace Entities.Human.SkipTurn {
                 if (tile is BreakableTile breakableTile) {
                     // A fully broken tile is a hole, so the guard stops one tile before it.
                     if (breakableTile.isFullyBreaked) {
-                        data.position = breakableTile.position - human.transform.forward;
+                        data.position = breakableTile.position - normal;
                         data.eulerAngles = human.transform.eulerAngles;
                         data.hasHoleOnTheWay = true;
                         return true;
