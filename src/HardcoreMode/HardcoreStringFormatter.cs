@@ -22,10 +22,6 @@ namespace HardcoreMode
             // The milliseconds are shown as hundredths, e.g. 345 ms becomes "34" and 50 ms
             // becomes "05".
             var miliseconds = (Mathf.Abs(time.Milliseconds) / 10).ToString("00");
-            if (miliseconds.Length > 2)
-            {
-                miliseconds = miliseconds.Remove(2);
-            }
 
             stringBuilder.AppendFormat("{0:00}:{1:00}:{2}", 
                 Mathf.Abs(time.Minutes), 

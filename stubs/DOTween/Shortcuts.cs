@@ -23,7 +23,7 @@ namespace DG.Tweening
             }, duration);
 
         /// <summary>Kills the tweens that run on the target.</summary>
-        public static int DOKill(this Component target) => TweenRunner.Kill(target);
+        public static void DOKill(this Component target) => TweenRunner.Kill(target);
 
         public static Tweener DOFade(this AudioSource target, float endValue, float duration) =>
             Float(target, () => target.volume, v => target.volume = v, endValue, duration);

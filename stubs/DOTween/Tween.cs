@@ -184,9 +184,13 @@ namespace DG.Tweening
             return tween;
         }
 
-        /// <summary>Ends the running tweens of the target, as if complete for WaitForCompletion; returns how many.</summary>
-        internal static int Kill(UnityEngine.Object target) =>
-            instance == null ? 0 : instance.tweens.RemoveAll(t => t is ValueTweener v && v.target == target && (t.done = true));
+        /// <summary>Ends the running tweens of the target, as if complete for WaitForCompletion; the next Update drops them.</summary>
+        internal static void Kill(UnityEngine.Object target)
+        {
+            foreach (var t in instance ? instance.tweens : new List<Tween>())
+                if (t is ValueTweener v && v.target == target)
+                    t.done = true;
+        }
 
         void Update()
         {
