@@ -110,10 +110,10 @@ public class ChapterDisplay : MonoBehaviour
 
         // Eight slots are fixed, so chapter.stages and chapter.hardcoreStages must each hold at
         // least eight entries or the indexing below throws.
-        stageDisplays = new StageDisplay[8];
-        hardcoreStageDisplays = new HardcoreStageDisplay[8];
+        stageDisplays = new StageDisplay[SceneBuildIndexUtil.LEVELS_PER_CHAPTER];
+        hardcoreStageDisplays = new HardcoreStageDisplay[SceneBuildIndexUtil.LEVELS_PER_CHAPTER];
 
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < SceneBuildIndexUtil.LEVELS_PER_CHAPTER; i++)
         {
             var instance = stageDisplays[i] = Instantiate
             (

@@ -19,7 +19,7 @@ public class CollectableMigration
 
     public bool RequireMigration()
     {
-        var list = cloudSave.GetList("collectableProgress");
+        var list = cloudSave.GetList(CollectableProgress.SAVE_KEY);
 
         // Migration runs only while the cloud has no collectable list, whether missing or empty.
         return list == null || list.Count == 0;

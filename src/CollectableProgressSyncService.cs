@@ -43,7 +43,7 @@ public class CollectableProgressSyncService
 
     void CollectableProgress_OnProgressReported(string obj)
     {
-        cloudSave.SetList("collectableProgress", collectableProgress.keyList);
+        cloudSave.SetList(CollectableProgress.SAVE_KEY, collectableProgress.keyList);
         // Kept in UTC, while the cloud time read back is only parsed and logged, not compared.
         localLastSaveTime = DateTime.UtcNow;
         PlayerPrefs.SetString(LAST_SAVE_TIME, localLastSaveTime.ToString());
@@ -51,7 +51,7 @@ public class CollectableProgressSyncService
 
     void CloudSave_KeyValueStoreDidChangeExternallyEvent(eCloudDataStoreValueChangeReason _reason, string[] _changedKeys)
     {
-        var containsCollectableProgress = _changedKeys.Contains("collectableProgress");
+        var containsCollectableProgress = _changedKeys.Contains(CollectableProgress.SAVE_KEY);
 
         if (containsCollectableProgress == false)
         {
@@ -74,7 +74,7 @@ public class CollectableProgressSyncService
 
         try
         {
-            var list = cloudSave.GetList("collectableProgress");
+            var list = cloudSave.GetList(CollectableProgress.SAVE_KEY);
 
             if (list != null)
             {

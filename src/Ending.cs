@@ -16,7 +16,7 @@ public class Ending : MonoBehaviour
 
     /// <summary>
     /// Fixed timeline: waits 10 s, shows the dialog, holds each line 5 s, waits 20 s, fades the
-    /// final text in and out, then loads scene 2.
+    /// final text in and out, then loads the main menu.
     /// </summary>
     private IEnumerator Start()
     {
@@ -42,6 +42,6 @@ public class Ending : MonoBehaviour
         
         yield return finalTextCanvasGroup.DOFade(0f, 3f).WaitForCompletion();
         
-        SceneLoader.LoadScene(2);
+        SceneLoader.LoadScene(Services.QuitToMainMenuService.MAIN_MENU_BUILD_INDEX);
     }
 }

@@ -274,7 +274,7 @@ public class Inventory : IInventory
         }
     }
 
-    public static Inventory Load(string playerPrefsKey = "inventory")
+    public static Inventory Load(string playerPrefsKey = DefaultPlayerPrefsKey)
     {
         if (PlayerPrefs.HasKey(playerPrefsKey) == false)
         {

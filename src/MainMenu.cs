@@ -103,8 +103,8 @@ public class MainMenu : Menu<MainMenu> {
 		// fixed stage 8, stored as above for the language-change handler.
 		Chapter chapter = allStages.chapters.Last();
 		currentChapter = chapter.index + 1;
-		currentStage = 8;
-		currentStageText.text = $"{chaptString} {chapter.index + 1} / {levelString} {8}";
+		currentStage = SceneBuildIndexUtil.LEVELS_PER_CHAPTER;
+		currentStageText.text = $"{chaptString} {chapter.index + 1} / {levelString} {SceneBuildIndexUtil.LEVELS_PER_CHAPTER}";
 		currentStageImage.sprite = chapter.thumbnailImage;
 	}
 

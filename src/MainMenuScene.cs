@@ -41,7 +41,7 @@ public class MainMenuScene : MonoBehaviour
                 foreach (var b in scenesAvailableButtons)
                     b.GetComponent<Image>().color = b == curButton ? Color.white : Color.clear;
 
-                sceneToLoad = i2 + 3;
+                sceneToLoad = i2 + SceneBuildIndexUtil.FIRST_STORY_INDEX;
             });
         }
 

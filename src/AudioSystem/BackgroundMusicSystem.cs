@@ -93,7 +93,7 @@ namespace AudioSystem
 
         private Audio GetAudioToSceneIndex(int sceneIndex)
         {
-            if (sceneIndex == 2)
+            if (sceneIndex == MAIN_MENU_INDEX)
                 return audioMainMenu;
 
             if (sceneIndex.IsBetween(HARDCORE_MODE_BEGIN, HARDCORE_MODE_END))
