@@ -118,7 +118,7 @@ public class Detector : MonoBehaviour
     public T DetectWithoutTransform<T>(Direction direction, float distance, Vector3 origin, Vector3 forwardDirection) where T : IEntity
     {
         // The switch reads the outer direction, not dir, so the lambda's argument is never used.
-        Vector3 MethodDirection(Direction dir) => direction switch
+        Vector3 WorldDirection(Direction dir) => direction switch
         {
             Direction.Forward => forwardDirection,
             Direction.Backward => -forwardDirection,
@@ -127,7 +127,7 @@ public class Detector : MonoBehaviour
             _ => throw new System.ArgumentOutOfRangeException(nameof(direction), direction, null)
         };
 
-        return GetEntityFromDirection<T>(origin, MethodDirection(direction), distance);
+        return GetEntityFromDirection<T>(origin, WorldDirection(direction), distance);
     }
 
     /// <summary>
@@ -135,7 +135,7 @@ public class Detector : MonoBehaviour
     /// </summary>
     public T DetectWithoutTransform<T>(Vector3 origin, Vector3 forwardDirection) where T : IEntity
     {
-        Vector3 MethodDirection(Direction direction) => direction switch
+        Vector3 WorldDirection(Direction direction) => direction switch
         {
             Direction.Forward => forwardDirection,
             Direction.Backward => -forwardDirection,
@@ -146,7 +146,7 @@ public class Detector : MonoBehaviour
 
         foreach (var item in directionsToDetect)
         {
-            var entity = GetEntityFromDirection<T>(origin, MethodDirection(item.direction), item.distance);
+            var entity = GetEntityFromDirection<T>(origin, WorldDirection(item.direction), item.distance);
             if (entity != null)
             {
                 return entity;

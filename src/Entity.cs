@@ -130,14 +130,14 @@ public class Entity : MonoBehaviour, ITurnRewindable, IHighlightObject
             case 0:
                 // Turning the direction 90° about up tells left from right when the direction is
                 // at a right angle to the target's facing.
-                var direction2 = Quaternion.AngleAxis(90, Vector3.up) * direction;
-                var backToDot = Mathf.RoundToInt(Vector3.Dot(direction2, target.forward));
+                var sideDirection = Quaternion.AngleAxis(90, Vector3.up) * direction;
+                var sideDot = Mathf.RoundToInt(Vector3.Dot(sideDirection, target.forward));
 
-                switch (backToDot)
+                switch (sideDot)
                 {
                     case 1  : return Entities.Human.TargetRelativeDirection.Right;
                     case -1 : return Entities.Human.TargetRelativeDirection.Left;
-                    default : throw new Exception("Não foi possivel calcular uma direcao apropriada para o Vector.Dot de: "+backToDot);
+                    default : throw new Exception("Não foi possivel calcular uma direcao apropriada para o Vector.Dot de: "+sideDot);
                 }
             case 1: return Entities.Human.TargetRelativeDirection.BackToYou;
             case -1: return Entities.Human.TargetRelativeDirection.FrontToYou;

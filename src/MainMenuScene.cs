@@ -86,8 +86,8 @@ public class MainMenuScene : MonoBehaviour
         SceneLoader.LoadScene(sceneIndex);
     }
     
-    private GameObject GetRandom(GameObject[] oo)
+    private GameObject GetRandom(GameObject[] gameObjects)
     {
-        return oo[Random.Range(0, oo.Length)];
+        return gameObjects[Random.Range(0, gameObjects.Length)];
     }
 }

@@ -63,7 +63,7 @@ public class StageDisplay : MonoBehaviour, IPointerClickHandler
 
         redRingTransform.gameObject.SetActive(lastSceneIndex.chapterIndex == chapterIndex &&
                                               lastSceneIndex.levelIndex == levelIndex);
-        UpdateIU();
+        UpdateUI();
     }
 
     private void Update()
@@ -76,7 +76,7 @@ public class StageDisplay : MonoBehaviour, IPointerClickHandler
         }
     }
 
-    public void UpdateIU()
+    public void UpdateUI()
     {
         lockImage.gameObject.SetActive(!isAvailable);
 

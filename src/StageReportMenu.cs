@@ -91,7 +91,7 @@ public class StageReportMenu : Menu<StageReportMenu>
         instance.scoreData = stageScoreData;
         instance.stage = stage;
         instance.UpdateReport();
-        string tempLevelKey = LocalizationService.GetString("Generic/level");
-		instance.levelTitleText.text = $"{tempLevelKey} {index + 1}";
+        string levelText = LocalizationService.GetString("Generic/level");
+		instance.levelTitleText.text = $"{levelText} {index + 1}";
     }
 }

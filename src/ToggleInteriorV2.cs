@@ -43,7 +43,7 @@ public class ToggleInteriorV2 : MonoBehaviour
         Set(detectors.Any(detector => detector != null && detector.Contains(player)) ? 1 : 0);
     }
 
-    private void Set(float quack)
+    private void Set(float transparency)
     {
         foreach(var renderer in xRayRenderers)
         {
@@ -56,7 +56,7 @@ public class ToggleInteriorV2 : MonoBehaviour
             // buildings are not changed.
             foreach (var material in renderer.materials)
             {
-                material.SetFloat("_Transparency", quack);
+                material.SetFloat("_Transparency", transparency);
             }
         }
     }

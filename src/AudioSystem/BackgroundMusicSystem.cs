@@ -36,18 +36,18 @@ namespace AudioSystem
 
         private readonly Audio[] allAudios;
         
-        public BackgroundMusicSystem(AudioManager audioSystem)
+        public BackgroundMusicSystem(AudioManager audioManager)
         {
-            audioMainMenu = audioSystem.GetAudio("trilha/main menu");
+            audioMainMenu = audioManager.GetAudio("trilha/main menu");
             
-            audioHome = audioSystem.GetAudio("trilha/home");
-            audioIndustry = audioSystem.GetAudio("trilha/industry");
-            audioRoad = audioSystem.GetAudio("trilha/road");
-            audioHospital = audioSystem.GetAudio("trilha/hospital");
+            audioHome = audioManager.GetAudio("trilha/home");
+            audioIndustry = audioManager.GetAudio("trilha/industry");
+            audioRoad = audioManager.GetAudio("trilha/road");
+            audioHospital = audioManager.GetAudio("trilha/hospital");
 
-            audioTutorial = audioSystem.GetAudio("trilha/tutorial");
+            audioTutorial = audioManager.GetAudio("trilha/tutorial");
             
-            audioHardcoreMode = audioSystem.GetAudio("trilha/hardcore");
+            audioHardcoreMode = audioManager.GetAudio("trilha/hardcore");
         
             allAudios = new[]
             {
@@ -77,8 +77,8 @@ namespace AudioSystem
 
         private void HideAudios()
         {
-            foreach (var aClip in allAudios)
-                aClip.audioSource.volume = 0;
+            foreach (var audio in allAudios)
+                audio.audioSource.volume = 0;
         }
 
         private void ProcessAudioToScene(Scene scene)

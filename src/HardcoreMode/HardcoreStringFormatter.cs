@@ -21,12 +21,12 @@ namespace HardcoreMode
 
             // The milliseconds are shown as hundredths, e.g. 345 ms becomes "34" and 50 ms
             // becomes "05".
-            var miliseconds = (Mathf.Abs(time.Milliseconds) / 10).ToString("00");
+            var hundredths = (Mathf.Abs(time.Milliseconds) / 10).ToString("00");
 
             stringBuilder.AppendFormat("{0:00}:{1:00}:{2}", 
                 Mathf.Abs(time.Minutes), 
                 Mathf.Abs(time.Seconds), 
-                miliseconds);
+                hundredths);
 
             return stringBuilder.ToString();
         }

@@ -190,12 +190,12 @@ namespace Entities.Human
             var myDir = detector.GetEntityFromDirection(Direction.Right, 1) != null ? transform.right : detector.GetEntityFromDirection(Direction.Left, 1) != null ? -transform.right : transform.forward;
             var euler = GetEuler(position, player.position);
             transform.DORotate(euler, .2f);
-            var targetEuler = player.transform.forward;
+            var playerForward = player.transform.forward;
             // The quarter-turn count between my facing and the player's facing picks the attack
             // side. For example, with myDir (0,0,1) and the player facing (1,0,0), SignedAngle is
             // 90, giving 1 and so Right. If both face the same way, 0 means the guard stands
             // behind the player and attacks Backward. If they face each other, ±2 gives Forward.
-            var angle = (int) Mathf.Round(Vector3.SignedAngle(myDir, targetEuler, Vector3.up) / 90);
+            var angle = (int) Mathf.Round(Vector3.SignedAngle(myDir, playerForward, Vector3.up) / 90);
 
             AttackDirection direction = AttackDirection.Forward;
             switch (angle)
@@ -388,7 +388,7 @@ namespace Entities.Human
             else if (detector.TryGetEntityFromDirection(Direction.Left, out p))
             {
                 anim.OnDetectEnemy(EnemyDetectedDirection.Forward);
-                var pp = p.position;
+                var playerPosition = p.position;
                 icons.AlertMark(true);
                 var rotToLeft = transform.rotation * Quaternion.AngleAxis(-90, Vector3.up);
                 yield return transform.DORotate(rotToLeft.eulerAngles, .3f)
@@ -397,21 +397,21 @@ namespace Entities.Human
                 // Snaps yaw to the nearest multiple of 90, for example 89.7 becomes 90, so grid
                 // facing stays exact after the tween.
                 transform.eulerAngles = transform.eulerAngles.WithY((int) (Mathf.Round(transform.eulerAngles.y / 90) * 90));
-                playerLastDetectedPoint = pp;
+                playerLastDetectedPoint = playerPosition;
                 // Stores this turn as the base that the next skip-turn calculation starts from.
                 skipTurn.prevTurnData = nextTurn;
             }
             else if (detector.TryGetEntityFromDirection(Direction.Right, out p))
             {
                 anim.OnDetectEnemy(EnemyDetectedDirection.Forward);
-                var pp = p.position;
+                var playerPosition = p.position;
                 icons.AlertMark(true);
                 var rotToRight = transform.rotation * Quaternion.AngleAxis(90, Vector3.up);
                 yield return transform.DORotate(rotToRight.eulerAngles, .3f)
                     .SetEase(Ease.Linear)
                     .WaitForCompletion();
                 transform.eulerAngles = transform.eulerAngles.WithY((int) (Mathf.Round(transform.eulerAngles.y / 90) * 90));
-                playerLastDetectedPoint = pp;
+                playerLastDetectedPoint = playerPosition;
                 skipTurn.prevTurnData = nextTurn;
                 anim.inAlert = true;
             }
@@ -469,11 +469,11 @@ namespace Entities.Human
                 }
 
                 //because movers(like turn or walk) are haves exactly position by grid, we recalculate position
-                IObservable<Unit> observer1 = animator.OnStateExitAsObservable().First(s => s.StateInfo.IsTag("turn") || s.StateInfo.IsTag("walk")).AsUnitObservable();
+                IObservable<Unit> moveStateExit = animator.OnStateExitAsObservable().First(s => s.StateInfo.IsTag("turn") || s.StateInfo.IsTag("walk")).AsUnitObservable();
                 //...but sometimes, we need to wait
-                IObservable<Unit> observable = Observable.Timer(TimeSpan.FromSeconds(.5f)).AsUnitObservable();
+                IObservable<Unit> waitTimer = Observable.Timer(TimeSpan.FromSeconds(.5f)).AsUnitObservable();
 
-                return Observable.Merge(observable, observer1)
+                return Observable.Merge(waitTimer, moveStateExit)
                     .First()
                     .DoOnCompleted(() =>
                     {

@@ -175,10 +175,10 @@ namespace Menus.MainMenu
             this.playerOnControll = true;
         }
 
-        private void SetSoundVolume(Single arg0)
+        private void SetSoundVolume(float volume)
         {
-            AudioListener.volume = arg0;
-            PlayerPrefs.SetFloat("game volume", arg0);
+            AudioListener.volume = volume;
+            PlayerPrefs.SetFloat("game volume", volume);
         }
     }
 }
