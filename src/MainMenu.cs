@@ -135,7 +135,7 @@ public class MainMenu : Menu<MainMenu> {
 
 		// Volume is kept as an int pref, so it is either 0 or 1 here; the default of 1 means sound
 		// on for a new install.
-		AudioListener.volume = (float) PlayerPrefs.GetInt("game volume", 1);
+		AudioListener.volume = PlayerPrefs.GetInt("game volume", 1);
 		
 		Open();
 		tutorialMainMenu = FindObjectOfType<TutorialMainMenu>();

@@ -57,8 +57,7 @@ namespace AudioSystem
             if (m_audioSource == null && Application.isPlaying)
                 CreateAudioSource();
 
-            var curAud = audios[currentAudioIndex];
-            Play(curAud);
+            Play(audios[currentAudioIndex]);
             Next();
         }
 

@@ -40,7 +40,7 @@ namespace HardcoreMode
         /// </summary>
         public static HardcoreScoreData Merge(HardcoreScoreData a, HardcoreScoreData b)
         {
-            HardcoreScoreData mergedData = new HardcoreScoreData();;
+            HardcoreScoreData mergedData = new HardcoreScoreData();
 
             // Build index 0 counts as invalid, so a level at scene 0 can't be merged.
             if (a.levelBuildIndex > 0)

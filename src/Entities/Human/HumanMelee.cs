@@ -396,7 +396,7 @@ namespace Entities.Human
                     .WaitForCompletion();
                 // Snaps yaw to the nearest multiple of 90, for example 89.7 becomes 90, so grid
                 // facing stays exact after the tween.
-                transform.eulerAngles = transform.eulerAngles.WithY((int) (Mathf.Round(transform.eulerAngles.y / 90) * 90));
+                transform.eulerAngles = transform.eulerAngles.WithY(Mathf.Round(transform.eulerAngles.y / 90) * 90);
                 playerLastDetectedPoint = playerPosition;
                 // Stores this turn as the base that the next skip-turn calculation starts from.
                 skipTurn.prevTurnData = nextTurn;
@@ -410,7 +410,7 @@ namespace Entities.Human
                 yield return transform.DORotate(rotToRight.eulerAngles, .3f)
                     .SetEase(Ease.Linear)
                     .WaitForCompletion();
-                transform.eulerAngles = transform.eulerAngles.WithY((int) (Mathf.Round(transform.eulerAngles.y / 90) * 90));
+                transform.eulerAngles = transform.eulerAngles.WithY(Mathf.Round(transform.eulerAngles.y / 90) * 90);
                 playerLastDetectedPoint = playerPosition;
                 skipTurn.prevTurnData = nextTurn;
                 anim.inAlert = true;
@@ -420,7 +420,7 @@ namespace Entities.Human
                 anim.inAlert = false;
                 yield return new WaitForSeconds(.8f);
 
-                transform.eulerAngles = transform.eulerAngles.WithY((int) (Mathf.Round(transform.eulerAngles.y / 90) * 90));
+                transform.eulerAngles = transform.eulerAngles.WithY(Mathf.Round(transform.eulerAngles.y / 90) * 90);
                 inAlert = false;
             }
         }
@@ -480,7 +480,7 @@ namespace Entities.Human
                         // After the move, yaw is snapped, the move is announced, the player is
                         // checked for again, and this turn is stored as the base for the next
                         // calculation.
-                        transform.eulerAngles = transform.eulerAngles.WithY((int) (Mathf.Round(transform.eulerAngles.y / 90) * 90));
+                        transform.eulerAngles = transform.eulerAngles.WithY(Mathf.Round(transform.eulerAngles.y / 90) * 90);
                         entityMoveSignal.Fire(this);
                         TryDetectPlayer();
                         skipTurn.prevTurnData = nextTurn;

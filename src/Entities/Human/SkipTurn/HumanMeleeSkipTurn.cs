@@ -299,9 +299,6 @@ namespace Entities.Human.SkipTurn {
              *  Anda 1 Gira e anda 3
              */
             if (aSteps == bSteps) {
-                // Unused here; the result is not read.
-                var forwardA = Quaternion.LookRotation(dirToB, Vector3.up) * Vector3.right;
-
                 // On equal steps the guard whose opponent would meet the player keeps its tile and
                 // the other steps back one; with no player either way it is a coin flip.
                 if (CanFindPlayerOnDirection(bData.entity.position, dirToB, bSteps)) {
