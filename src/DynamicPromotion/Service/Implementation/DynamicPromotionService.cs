@@ -61,10 +61,10 @@ namespace DynamicPromotion.Service.Implementation
 
             if (!string.IsNullOrEmpty(json))
             {
-                PromoData obj = null;
+                PromoData promoData = null;
                 try
                 {
-                    obj = ParsePromotionJson(json);
+                    promoData = ParsePromotionJson(json);
                 }
                 catch (JsonException e)
                 {
@@ -72,7 +72,7 @@ namespace DynamicPromotion.Service.Implementation
                     Debug.LogException(e);
                 }
 
-                ProcessPromotion(obj);
+                ProcessPromotion(promoData);
             }
             else
             {
