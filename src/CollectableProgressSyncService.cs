@@ -41,7 +41,7 @@ public class CollectableProgressSyncService
         localLastSaveTime = DateTime.Parse(PlayerPrefs.GetString(LAST_SAVE_TIME, DateTime.MinValue.ToString()));
     }
 
-    void CollectableProgress_OnProgressReported(string obj)
+    void CollectableProgress_OnProgressReported(string key)
     {
         cloudSave.SetList(CollectableProgress.SAVE_KEY, collectableProgress.keyList);
         // Kept in UTC, while the cloud time read back is only parsed and logged, not compared.
